@@ -1,0 +1,49 @@
+using System;
+using WizardFrame;
+
+namespace VellaZo
+{
+    public partial class BorrowOrDeactivatePage : WizardPage
+    {
+        public BorrowOrDeactivatePage()
+        {
+            headerLabel.Text = "~DeactivateOrBorrowLicenses";
+            infoLabel.Text = "~DeactivateOrBorrowLicensesInfoText";
+
+            helpId = "activation-wizard-deact-or-move1";
+
+            InitializeComponent();
+
+        }
+
+        /// <summary>
+        /// Deactivation follows the normal page order. The other choice jumps straight to the
+        /// deactivation page to move one license into the local Act container.
+        /// </summary>
+        protected override void nextButton_Click(object sender, EventArgs e)
+        {
+            WizardFrame.WizardFrame.isNavigationDirNext = true;
+
+            if (deacivateRadioButton.Checked)
+            {
+                base.nextButton_Click(sender, e);
+            }
+            else
+            {
+                WizardFrame.WizardFrame.numOfChosenLics = 1;
+                WizardFrame.WizardFrame.moveLicenseIntoLocalCmActContainer = true;
+                WizardFrame.WizardFrame.deActivationPage.Show();
+                this.Hide();
+            }
+        }
+
+        /// <summary>
+        /// Runs on both show and hide, replacing the designer texts with translations each time.
+        /// </summary>
+        private void BorrowOrDeactivatePage_VisibleChanged(object sender, EventArgs e)
+        {
+            deacivateRadioButton.Text = WizardFrame.WizardFrame.GetTranslation("~DeactivateLicenses");
+            borrowRadioButton.Text = WizardFrame.WizardFrame.GetTranslation("~MoveSingleLicense");
+        }
+    }
+}
