@@ -33,9 +33,9 @@ namespace AdminTool {
         public int Compare(object x, object y) {
             var itemX = (ListViewItem)x;
             var itemY = (ListViewItem)y;
-            // Compares the cell texts only, ignoring case. Numbers therefore sort as text, so "10"
-            // comes before "9".
-            int compareResult = ObjectCompare.Compare(itemX.SubItems[SortColumn].Text, itemY.SubItems[SortColumn].Text);
+            // Compares the cell's Tag when it has one (e.g. a time as a number), otherwise the cell
+            // texts, ignoring case. Numbers in texts therefore sort as text, so "10" comes before "9".
+            int compareResult = ObjectCompare.Compare(itemX.SubItems[SortColumn].Tag ?? itemX.SubItems[SortColumn].Text, itemY.SubItems[SortColumn].Tag ?? itemY.SubItems[SortColumn].Text);
             if (Order == SortOrder.Ascending) {
                 return compareResult;
             }

@@ -242,10 +242,11 @@ namespace AdminTool
         }
 
         /// <summary>
-        /// Does nothing, so help requests from the wizard have no effect.
+        /// The wizard's help ids are in no help table, so its help requests open the tickets topic.
         /// </summary>
         private void ActivationWizardHelpCallback(string lang, string helpId)
         {
+            ASHtmlHelp.OpenHelp(this, "manage-tickets", true);
         }
 
         /// <summary>

@@ -208,10 +208,8 @@ namespace AdminTool
                      return;
                   }
 
-                  // The hash is computed over the file the user picked, not the compressed file
-                  // that is actually uploaded when the profile was not already compressed, so hash
-                  // and uploaded bytes can differ.
-                  string profileSHA1FileHash = ProfileHelper.CalculateSHA1FileHash(dialog.FileName);
+                  // The hash is computed over the file that is actually uploaded (the compressed one).
+                  string profileSHA1FileHash = ProfileHelper.CalculateSHA1FileHash(profileFileName);
 
                   JsonAdminUploadProfileQuery jsonQuery = new JsonAdminUploadProfileQuery(title, fileId, profileSHA1FileHash, size, profileToBeReplacedId);
                   bool isUploaded = fileUploader.UploadFile(jsonQuery, false, profileFileName);
@@ -527,7 +525,7 @@ namespace AdminTool
                         Tag = profile
                      };
                      newItem.SubItems.Add(profile.FileName);
-                     newItem.SubItems.Add(GetProfileUploadTime(profile.UploadTimeUTC));
+                     newItem.SubItems.Add(GetProfileUploadTime(profile.UploadTimeUTC)).Tag = profile.UploadTimeUTC;
                      newItem.SubItems.Add(profile.Information ?? "");
                      listViewProfiles.Items.Add(newItem);
                   }

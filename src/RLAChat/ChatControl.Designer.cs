@@ -71,7 +71,7 @@ namespace RLAChat {
             // 
             // chatOutput
             // 
-            chatOutput.BackColor = SystemColors.Window;
+            chatOutput.BackColor = System.Drawing.SystemColors.Window;
             chatOutput.BorderStyle = BorderStyle.None;
             chatOutput.Dock = DockStyle.Fill;
             chatOutput.HideSelection = false;

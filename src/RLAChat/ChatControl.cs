@@ -331,6 +331,15 @@ namespace RLAChat {
             // Keeps the caret hidden in the read-only output.
             NativeMethods.HideCaret(chatOutput.Handle);
 
+            // Mono's RichTextBox detects no "file:" links, so there a click on an attachment's
+            // line opens it, as LinkClicked does on Windows.
+            if (e.Button == MouseButtons.Left && chatOutput.SelectionLength == 0 && Type.GetType("Mono.Runtime") != null) {
+                var link = System.Text.RegularExpressions.Regex.Match(chatOutput.Lines[chatOutput.GetLineFromCharIndex(chatOutput.GetCharIndexFromPosition(e.Location))], "file:#[0-9]+");
+                if (link.Success) {
+                    fChatWindow.DownloadFileAttachment(link.Value);
+                }
+            }
+
             if (e.Button == MouseButtons.Right) {
                 ContextMenuStrip.Show(this, PointToClient(MousePosition));
             }
@@ -430,7 +439,7 @@ namespace RLAChat {
             cutContextMenuItem.Enabled = chatEditor.SelectionLength > 0;
             copyContextMenuItem.Enabled = chatOutput.SelectionLength > 0 || chatEditor.SelectionLength > 0;
             // Paste is offered only when the clipboard holds text.
-            pasteContextMenuItem.Enabled = Clipboard.GetDataObject().GetDataPresent(DataFormats.Text);
+            pasteContextMenuItem.Enabled = Clipboard.GetDataObject()?.GetDataPresent(DataFormats.Text) == true;
         }
 
         #endregion

@@ -121,7 +121,7 @@ namespace RLAChat
       this.cutMenuItem.Enabled = (chatEditor.SelectionLength > 0);
       this.copyMenuItem.Enabled = ((chatOutput.SelectionLength > 0) || (chatEditor.SelectionLength > 0));
       // This is checked each time the menu opens, so paste follows the current clipboard content.
-      this.pasteMenuItem.Enabled = Clipboard.GetDataObject().GetDataPresent(DataFormats.Text);
+      this.pasteMenuItem.Enabled = Clipboard.GetDataObject()?.GetDataPresent(DataFormats.Text) == true;
     }
     private void InitializeComponent()
     {

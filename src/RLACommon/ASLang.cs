@@ -258,6 +258,8 @@ namespace RLACommon
 			{
 				lock (m_TildeTextDictionary)
 				{
+					if (m_TildeTextDictionary.Count > 0)
+						return;
 					var buffer = new XmlDocument();
 					buffer.Load(GetEmbeddedFileStream(xmlFileName));
 

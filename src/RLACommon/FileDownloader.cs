@@ -13,9 +13,6 @@ namespace RLACommon
 	{
 		#region Private things
 
-		[DllImport("Shlwapi.dll", CharSet = CharSet.Auto)]
-		internal static extern long StrFormatByteSize(long fileSize, [MarshalAs(UnmanagedType.LPTStr)] StringBuilder buffer, int bufferSize);
-
 		private class DownloadWorkerArg
 		{
 			public object JsonQuery { get; private set; }

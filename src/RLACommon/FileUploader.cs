@@ -42,9 +42,6 @@ namespace RLACommon
         private string _serverScript = null;
         private bool _uploadSuccess = false;
 
-        [DllImport("Shlwapi.dll", CharSet = CharSet.Auto)]
-        internal static extern long StrFormatByteSize(long fileSize, [MarshalAs(UnmanagedType.LPTStr)] StringBuilder buffer, int bufferSize);
-
         /// <summary>
         /// Returns null instead of throwing when the web client, the parent form or any of the
         /// three server strings is missing or blank, so callers must check the result.
@@ -141,7 +138,7 @@ namespace RLACommon
                 // The builder starts at its default capacity of 16 chars, and that capacity is the
                 // buffer size handed to StrFormatByteSize.
                 var sb = new StringBuilder();
-                StrFormatByteSize(maxSize, sb, sb.Capacity);
+                NativeMethods.StrFormatByteSize(maxSize, sb, sb.Capacity);
                 MessageBox.Show(_parentForm, string.Format(ASLang.Translate("~File_is_too_large_The_maximum_file_size_is_0_"), sb.ToString()),
                     ASLang.Translate("~Upload_file"));
 

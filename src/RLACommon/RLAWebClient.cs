@@ -103,6 +103,7 @@ namespace RLACommon
 
         private static String[]
            CENTRAL_SERVER_LIST =
+              System.Configuration.ConfigurationManager.AppSettings["CentralServerList"]?.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries) ??
               new String[] { "http://www.central-licensing.example",
                              "http://www.central-licensing-us.example/cgi" };
 
@@ -138,7 +139,7 @@ namespace RLACommon
             
             lock (fSrvListsLock)
             {
-                if (null == _serverList || null == _serverList.Timers)
+                if (null == _serverList || null == _serverList.Upload)
                 {
                     return 0;
                 }
@@ -753,7 +754,7 @@ namespace RLACommon
                                  String filePath,
                                  ref String error)
         {
-            var (serverList, _) = GetServerList(isChatQuery, ref error);
+            var (_, serverList) = GetServerList(isChatQuery, ref error);
             if (serverList == null)
             {
                 return false;

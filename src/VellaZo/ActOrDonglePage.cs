@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using CodeMeterApi_AS;
-using WizardFrame;
 
 namespace VellaZo
 {
@@ -60,8 +59,8 @@ namespace VellaZo
             {
                 // currentContainer is cleared first, so the software choice always moves on with
                 // null.
-                WizardFrame.WizardFrame.isNavigationDirNext = true;
-                WizardFrame.WizardFrame.currentContainer = null;
+                WizardFrame.isNavigationDirNext = true;
+                WizardFrame.currentContainer = null;
                 if (dongleLicenseRadioButton.Checked)
                 {
                     for (int i = 0; i < dongleListBox.Items.Count; i++)
@@ -70,11 +69,11 @@ namespace VellaZo
                         {
                             // There is no break here, so if several items are checked, the last
                             // one wins.
-                            WizardFrame.WizardFrame.currentContainer = (WizardFrame.WizardFrame.CmContainer)dongleListBox.Items[i];
+                            WizardFrame.currentContainer = (WizardFrame.CmContainer)dongleListBox.Items[i];
                         }
                     }
                     // If the dongle option is chosen but nothing is checked, the page stays put.
-                    if (WizardFrame.WizardFrame.currentContainer == null)
+                    if (WizardFrame.currentContainer == null)
                         return;
                 }
 
@@ -83,12 +82,12 @@ namespace VellaZo
             catch { }
         }
 
-        private bool isSerialInContainerList(string serial, List<WizardFrame.WizardFrame.CmContainer> list)
+        private bool isSerialInContainerList(string serial, List<WizardFrame.CmContainer> list)
         {
             if (list == null)
                 return false;
 
-            foreach (WizardFrame.WizardFrame.CmContainer cont in list)
+            foreach (WizardFrame.CmContainer cont in list)
                 if (serial == cont.serial)
                     return true;
 
@@ -99,22 +98,22 @@ namespace VellaZo
         /// Collects dongle serials for every dongle container type of the license, each serial
         /// once. Returns null for a null license and an empty array when nothing is found.
         /// </summary>
-        private WizardFrame.WizardFrame.CmContainer[] getDonglesOfLicense(CodeMeterWrapper.AggregatedLicenses lic, WizardFrame.WizardFrame.Server server)
+        private WizardFrame.CmContainer[] getDonglesOfLicense(CodeMeterWrapper.AggregatedLicenses lic, WizardFrame.Server server)
         {
             if (lic == null)
                 return null;
 
-            List<WizardFrame.WizardFrame.CmContainer> list = new List<WizardFrame.WizardFrame.CmContainer>();
+            List<WizardFrame.CmContainer> list = new List<WizardFrame.CmContainer>();
             string network = server != null ? server.ipAddress : null;
             for (int i = 0; i < lic.numOfcontainerTypes; i++)
             {
                 if (!lic.IsCmDongle(i)) continue;
-                string[] serials = CodeMeterWrapper.GetCmContainerList(network, false, true, WizardFrame.WizardFrame.currentLicense.GetFirmCode(i), lic.GetCmActId(i));
+                string[] serials = CodeMeterWrapper.GetCmContainerList(network, false, true, WizardFrame.currentLicense.GetFirmCode(i), lic.GetCmActId(i));
                 if (serials == null || serials.Length == 0) continue;
 
                 foreach (string serial in serials)
                     if (!isSerialInContainerList(serial, list))
-                        list.Add(new WizardFrame.WizardFrame.CmContainer(serial, server));
+                        list.Add(new WizardFrame.CmContainer(serial, server));
             }
 
             return list.ToArray();
@@ -127,13 +126,13 @@ namespace VellaZo
         /// </summary>
         private void findDonglesWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            if (WizardFrame.WizardFrame.currentLicense == null)
+            if (WizardFrame.currentLicense == null)
                 return;
             
-            WizardFrame.WizardFrame.CmContainer[] result = null;
+            WizardFrame.CmContainer[] result = null;
             try
             {
-                result = getDonglesOfLicense(WizardFrame.WizardFrame.currentLicense, WizardFrame.WizardFrame.currentServer);
+                result = getDonglesOfLicense(WizardFrame.currentLicense, WizardFrame.currentServer);
             }
             catch { }
             e.Result = result;
@@ -144,7 +143,7 @@ namespace VellaZo
             searchingDonglesLabel.Visible = false;
             progressBar.Visible = false;
 
-            WizardFrame.WizardFrame.CmContainer[] dongles = e.Result as WizardFrame.WizardFrame.CmContainer[];
+            WizardFrame.CmContainer[] dongles = e.Result as WizardFrame.CmContainer[];
             try
             {
                 dongleListBox.Items.Clear();
@@ -213,22 +212,22 @@ namespace VellaZo
                 {
                     // A license with no dongle container type skips this page with no container
                     // chosen.
-                    if (WizardFrame.WizardFrame.currentLicense.HasCmDongleContainerType() < 0)
+                    if (WizardFrame.currentLicense.HasCmDongleContainerType() < 0)
                     {
-                        WizardFrame.WizardFrame.currentContainer = null;
+                        WizardFrame.currentContainer = null;
                         skipPage();
                         return;
                     }
 
-                    if (WizardFrame.WizardFrame.currentLicense.HasCmActContainerType() < 0)
+                    if (WizardFrame.currentLicense.HasCmActContainerType() < 0)
                     {
                         softwareRadioButton.Checked = false;
                         softwareRadioButton.Enabled = false;
                     }
 
-                    searchingDonglesLabel.Text = WizardFrame.WizardFrame.GetTranslation("~SearchingForDongles");
-                    softwareRadioButton.Text = WizardFrame.WizardFrame.GetTranslation("~ActivateCmActLicenseInfo");
-                    dongleLicenseRadioButton.Text = WizardFrame.WizardFrame.GetTranslation("~ActivateCmDongleLicenseInfo"); 
+                    searchingDonglesLabel.Text = WizardFrame.GetTranslation("~SearchingForDongles");
+                    softwareRadioButton.Text = WizardFrame.GetTranslation("~ActivateCmActLicenseInfo");
+                    dongleLicenseRadioButton.Text = WizardFrame.GetTranslation("~ActivateCmDongleLicenseInfo"); 
                     
                     // A search that is already running will fill the list itself, and calling
                     // RunWorkerAsync while busy would throw.
@@ -236,7 +235,7 @@ namespace VellaZo
                     {
                         dongleLicenseRadioButton.Enabled = false;
                         dongleListBox.Items.Clear();
-                        if (WizardFrame.WizardFrame.currentLicense.HasCmActContainerType() < 0)
+                        if (WizardFrame.currentLicense.HasCmActContainerType() < 0)
                         {
                             dongleLicenseRadioButton.Checked = true;
                         }

@@ -423,7 +423,7 @@ namespace VellaZo
                 {
                     // Only the virtual-machine refusal gets its own message. Every other
                     // registration failure is reported as UnknownError.
-                    data.errorCode = CodeMeterWrapper.lastErrorCode == CodeMeter.ErrorCodes2.CmActVirtualMachineNotAllowed ? WizardFrame.ErrorCode.CmActComputerNotAllowedToRunInVM : WizardFrame.ErrorCode.UnknownError;
+                    data.errorCode = CodeMeterWrapper.lastErrorCode == CodeMeter.ErrorCodes2.CmActVirtualMachineNotAllowed ? WizardFrame.ErrorCode.CannotImportLifInVM : WizardFrame.ErrorCode.UnknownError;
                     return false;
                 }
 

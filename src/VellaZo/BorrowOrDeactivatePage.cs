@@ -1,5 +1,4 @@
 using System;
-using WizardFrame;
 
 namespace VellaZo
 {
@@ -22,7 +21,7 @@ namespace VellaZo
         /// </summary>
         protected override void nextButton_Click(object sender, EventArgs e)
         {
-            WizardFrame.WizardFrame.isNavigationDirNext = true;
+            WizardFrame.isNavigationDirNext = true;
 
             if (deacivateRadioButton.Checked)
             {
@@ -30,9 +29,9 @@ namespace VellaZo
             }
             else
             {
-                WizardFrame.WizardFrame.numOfChosenLics = 1;
-                WizardFrame.WizardFrame.moveLicenseIntoLocalCmActContainer = true;
-                WizardFrame.WizardFrame.deActivationPage.Show();
+                WizardFrame.numOfChosenLics = 1;
+                WizardFrame.moveLicenseIntoLocalCmActContainer = true;
+                WizardFrame.deActivationPage.Show();
                 this.Hide();
             }
         }
@@ -42,8 +41,8 @@ namespace VellaZo
         /// </summary>
         private void BorrowOrDeactivatePage_VisibleChanged(object sender, EventArgs e)
         {
-            deacivateRadioButton.Text = WizardFrame.WizardFrame.GetTranslation("~DeactivateLicenses");
-            borrowRadioButton.Text = WizardFrame.WizardFrame.GetTranslation("~MoveSingleLicense");
+            deacivateRadioButton.Text = WizardFrame.GetTranslation("~DeactivateLicenses");
+            borrowRadioButton.Text = WizardFrame.GetTranslation("~MoveSingleLicense");
         }
     }
 }

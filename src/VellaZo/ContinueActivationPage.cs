@@ -141,7 +141,7 @@ namespace VellaZo {
             // kept. A firmCode of 0 serves as the not-found marker.
             for (int i = 0; i < license.numOfcontainerTypes; ++i) {
                 firmCode = license.GetFirmCode(i);
-                uint cmActId = license.GetCmActId(i);
+                string cmActId = license.GetCmActId(i);
                 int resultCode = CodeMeterWrapper.IsCmActContainer(localIpAddress, containerSerial, firmCode, out containerName);
                 if (resultCode >= 0) {
                     break;
@@ -426,7 +426,7 @@ namespace VellaZo {
 
             // open the browser to download the codemeter Runtime from the received URL.
 
-            Process.Start(WizardFrame.codemeterRuntimeUrl);
+            try { Process.Start(WizardFrame.codemeterRuntimeUrl); } catch { } // Mono throws when no URL handler (xdg-open) is installed
         }
 
         protected override void Dispose(bool disposing) {

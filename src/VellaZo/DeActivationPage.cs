@@ -563,7 +563,7 @@ namespace VellaZo {
                 string titleText = WizardFrame.GetTranslation("~LicenseActivationWizard");
                 MessageBox.Show(messageText, titleText, MessageBoxButtons.OK, MessageBoxIcon.Error);
             } else {
-                System.Diagnostics.Process.Start(WizardFrame.codemeterRuntimeUrl);
+                try { System.Diagnostics.Process.Start(WizardFrame.codemeterRuntimeUrl); } catch { } // Mono throws when no URL handler (xdg-open) is installed
             }
         }
 

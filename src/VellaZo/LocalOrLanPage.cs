@@ -230,7 +230,7 @@ namespace VellaZo
             }
             else
             {
-                Process.Start(WizardFrame.codemeterRuntimeUrl);
+                try { Process.Start(WizardFrame.codemeterRuntimeUrl); } catch { } // Mono throws when no URL handler (xdg-open) is installed
             }
         }
 

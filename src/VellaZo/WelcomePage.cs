@@ -523,7 +523,7 @@ namespace VellaZo
 				MessageBox.Show(errorMessage, message, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
-			Process.Start(WizardFrame.codemeterRuntimeUrl);
+			try { Process.Start(WizardFrame.codemeterRuntimeUrl); } catch { } // Mono throws when no URL handler (xdg-open) is installed
 		}
 	}
 }

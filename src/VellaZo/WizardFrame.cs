@@ -161,6 +161,7 @@ namespace VellaZo {
 		public class ActivationProgressData {
 			public CmContainer container;
 			public int state = -1;
+			public const int STATE_RAC = 0, STATE_RAU = 1, STATE_UPLOAD = 2, STATE_RECEIPT = 3, STATE_CREATE_CONTAINER = 5;
 			public ErrorCode errorCode;
 
 			public ActivationProgressData() { }

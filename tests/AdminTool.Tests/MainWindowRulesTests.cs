@@ -1,0 +1,173 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Newtonsoft.Json;
+using RLACommon;
+using Xunit;
+
+namespace AdminTool.Tests
+{
+    /// <summary>
+    /// The rules the main window's jobs rest on.
+    /// </summary>
+    public class MainWindowRulesTests : AdminSession
+    {
+        private static GroupDictionary GroupsOf(string json)
+        {
+            var groups = new GroupDictionary();
+            groups.Update(JsonConvert.DeserializeObject<JsonGetAllUsersReply>(json).Groups);
+            return groups;
+        }
+
+        [Fact]
+        public void GroupsTakeTheirTimeSlotsFromTheRepliesScheduleAndFollowTheReply()
+        {
+            var groups = GroupsOf("{'Status':0,'Groups':[{'Name':'A','Schedule':{'TimeZone':'Europe/Berlin','TimeSlots':[{'StartTime':0,'Duration':60,'Weekdays':1}]}},{'Name':'B','Schedule':null},{'Name':'C'}]}");
+            Assert.True(groups["A"].HasTimeSlots());
+            Assert.Equal("Europe/Berlin", groups["A"].TimeSlotInfo.TimeZone);
+            Assert.False(groups["B"].HasTimeSlots());
+
+            groups.Update(JsonConvert.DeserializeObject<JsonGetAllUsersReply>("{'Groups':[{'Name':'B'},{'Name':'D'}]}").Groups);
+            Assert.Equal(new[] { "B", "D" }, groups.Keys.OrderBy(k => k));
+        }
+
+        [Theory]
+        [InlineData("p1", "p9", 0, 2)]
+        [InlineData("p2", null, 0, 0)]
+        [InlineData(null, "p9", 2, 0)]
+        public void ReplacingAProfileMovesTheGroupsThatUseIt(string oldId, string newId, int stillOld, int nowNew)
+        {
+            var groups = GroupsOf("{'Groups':[{'Name':'A','ProfileId':'p1'},{'Name':'B','ProfileId':'p1'},{'Name':'C','ProfileId':'p2'},{'Name':'D'}]}");
+            groups.ReplaceProfile(oldId, newId);
+            Assert.Equal(stillOld, groups.GetNumberOfGroupsThatUseProfile(oldId ?? "p1"));
+            Assert.Equal(nowNew, groups.GetNumberOfGroupsThatUseProfile(newId));
+        }
+
+        [Fact]
+        public void LockAndOnlineStatesSurviveTheOtherRefresh()
+        {
+            Window.MergeAllUsers(new List<JsonGetAllUsersReply.User>
+            {
+                new JsonGetAllUsersReply.User { Name = "U1", GUID = "g1", Group = "A", LockTime = 100 },
+                new JsonGetAllUsersReply.User { Name = "U2", GUID = "g2", Group = "A", LockTime = 0 },
+            });
+            Window.MergeActiveUsers(new List<JsonGetActiveUsersReply.User>
+            {
+                new JsonGetActiveUsersReply.User { Name = "U1", GUID = "g1", Group = "a", OnlineTime = 30 },
+            });
+            var u1 = Window.Users.Single(u => u.Guid == "g1");
+            Assert.Equal(100, u1.LockTime);
+            Assert.Equal(30, u1.OnlineTime);
+
+            Window.MergeAllUsers(new List<JsonGetAllUsersReply.User>
+            {
+                new JsonGetAllUsersReply.User { Name = "U1", GUID = "g1", Group = "A", LockTime = 0 },
+            });
+            u1 = Window.Users.Single();
+            Assert.Equal(0, u1.LockTime);
+            Assert.Equal(30, u1.OnlineTime);
+
+            Window.MergeActiveUsers(null);
+            Assert.Equal(-1, Window.Users.Single().OnlineTime);
+            Assert.Equal(0, Window.Users.Single().LockTime);
+        }
+
+        [Theory]
+        [InlineData(2, 10, "++--------")]
+        [InlineData(0, -1, "")]
+        [InlineData(3, 3, "+++")]
+        [InlineData(0, 5, "-----")]
+        [InlineData(12, -1, "++++++++++")]
+        public void QuotaMarks(int min, int max, string marks)
+        {
+            Assert.Equal(marks, MainWindow.QuotaMarks(min, max));
+        }
+
+        /// <summary>
+        /// What the quota dialog sends for the quotas it was opened with; the largest product has
+        /// 20 licences, and a home use licence keeps its maximum hidden and unchanged.
+        /// </summary>
+        [Theory]
+        [InlineData(2, 10, false, 2, 10)]
+        [InlineData(0, -1, false, 0, -1)]
+        [InlineData(30, 40, false, 20, 20)]
+        [InlineData(4, -1, true, 4, -1)]
+        public void QuotaDialogValuesAreStored(int min, int max, bool homeUse, int storedMin, int storedMax)
+        {
+            LogIn(homeUse);
+            string error;
+            using (var dialog = Window.CreateLicenseQuotasDialog(new JsonGroupLicenseQuotasReply { Min = min, Max = max }))
+            {
+                AssertOk(Window.SetLicenseQuotas("Class-A", dialog, new List<string>(), out error), error);
+            }
+            var stored = Window.GetLicenseQuotas("Class-A", out error);
+            Assert.Equal(storedMin, stored.Min);
+            Assert.Equal(storedMax, stored.Max);
+        }
+
+        [Theory]
+        [InlineData(0, 0, 0u, false)]
+        [InlineData(1893455999, 0, 1893455999u, false)]
+        [InlineData(1900000000, 1, 1900022399u, true)]
+        public void ExpiryDialogGivesTheEndOfTheChosenDay(int expirationTime, int periodRunning, uint expected, bool start)
+        {
+            using (var dialog = new ExpirationDialog("Workshop", expirationTime, periodRunning))
+            {
+                Assert.Equal(expected, dialog.ExpirationTime);
+                Assert.Equal(start, dialog.StartExpiration);
+            }
+        }
+
+        [Theory]
+        [InlineData("Class-B", null, true, false)]
+        [InlineData("Class-A", "Mars/Base", false, false)]
+        [InlineData("Class-A", "Europe/Berlin", true, true)]
+        public void ScheduleCallbackDeletesEmptySchedulesAndChecksTheTimeZone(string group, string timeZone, bool ok, bool hasSlots)
+        {
+            LogIn();
+            var schedule = new AccessSchedule { TimeSlots = new List<TimeSlot>() };
+            if (timeZone != null)
+            {
+                schedule.TimeZone = timeZone;
+                schedule.TimeSlots.Add(new TimeSlot { StartTime = 28800, Duration = 3600, Weekdays = TimeSlot.Weekday.Monday });
+            }
+            var (reply, error) = Window.SetGroupSchedule(Window, group, schedule);
+            Assert.Equal(ok, reply != null && reply.Status == 0);
+            if (!ok)
+                Assert.Contains("Mars/Base", error);
+            Window.RefreshAllUsers(out error);
+            Assert.Equal(hasSlots, Window.Groups[group].HasTimeSlots());
+        }
+
+        [Theory]
+        [InlineData("Class-A", "The group Class-A exists already.")]
+        [InlineData("", "A group needs a name.")]
+        public void ServerErrorsReachTheCallerAsTheServersMessage(string group, string message)
+        {
+            LogIn();
+            string error;
+            var reply = Window.AddGroup(group, "pw", out error);
+            Assert.NotEqual(0, reply.Status);
+            Assert.Equal(message, error);
+        }
+
+        [Theory]
+        [InlineData(new[] { "FSP60001" }, true, true, true)]
+        [InlineData(new[] { "FSP60003" }, false, true, true)]
+        [InlineData(new[] { "FSP60005" }, true, false, true)]
+        [InlineData(new[] { "FSP60009" }, true, true, false)]
+        [InlineData(new[] { "FSP60003", "FSP60009" }, true, true, true)]
+        [InlineData(new[] { "FSP6" }, false, false, false)]
+        public void FeaturesFollowTheProductCodes(string[] codes, bool chat, bool profiles, bool schedules)
+        {
+            LogIn();
+            var licenses = (List<JsonGetActiveUsersReply.ProductLicense>)Field(Window, "fProductLicenses");
+            licenses.Clear();
+            licenses.AddRange(codes.Select(c => new JsonGetActiveUsersReply.ProductLicense { ProductCode = c }));
+            Call(Window, "fSetLocked");
+            Assert.Equal(chat, ((ToolStripMenuItem)Field(Window, "fChatItem")).Enabled);
+            Assert.Equal(profiles, ((ToolStripMenuItem)Field(Window, "fManageProfilesItem")).Enabled);
+            Assert.Equal(schedules, ((ToolStripMenuItem)Field(Window, "fScheduleItem")).Enabled);
+        }
+    }
+}

@@ -1,0 +1,308 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using CodeMeterApi_AS;
+using VellaZo;
+using Xunit;
+using Lic = CodeMeterApi_AS.CodeMeterWrapper.License;
+
+namespace VellaZo.Tests
+{
+    /// <summary>
+    /// One test per job of the wizard, against the licence gateway stand-in (which refuses every
+    /// request), the attribute server stand-in and the CodeMeter runtime stand-in (runtime.json).
+    /// </summary>
+    public class WizardJobsTests
+    {
+        const string Ticket = "AAAAA-BBBBB-CCCCC-DDDDD-EEEEE";
+        static readonly Lazy<string> standIns = new Lazy<string>(() =>
+        {
+            LicenseServers.LicenseGatewayStandIn gateway = new LicenseServers.LicenseGatewayStandIn(18795);
+            LicenseServers.AttributeServerStandIn attributes = new LicenseServers.AttributeServerStandIn(18796, gateway.BaseUrl);
+            gateway.Start();
+            attributes.Start();
+            return attributes.BaseUrl;
+        });
+
+        static string Text(string key) { return WizardFrame.GetTranslation(key); }
+
+        /// <summary>
+        /// Past the refused lookup: a ticket of five products (free, lost container, update,
+        /// activated on the LAN server, unconfirmed) is handed to the welcome page's completion
+        /// handler as a successful lookup hands it, and the licences page is shown.
+        /// </summary>
+        static DataGridView OpenLicensesPage()
+        {
+            standIns.Value.ToString();
+            Func<uint, string, string, Lic> lic = (id, name, state) => new Lic { licenseId = id, name = name, state = state, containerTypes = {
+                new CodeMeterWrapper.ContainerType { firmCode = 6000020, cmActId = "1000" }, new CodeMeterWrapper.ContainerType { firmCode = 6000020, dongle = true } } };
+            Lic lost = lic(3, "Lost", "Activated"), update = lic(4, "Renewal", "Activated"), lan = lic(5, "InLan", "Activated"), pending = lic(6, "Pending", "NotConfirmed");
+            Lic free1 = lic(1, "Free", "NotActivated"), free2 = lic(2, "Free", "NotActivated");
+            free1.cmcontainer = free2.cmcontainer = ""; // a free licence is listed without a container
+            lost.reactivatable = true; lost.cmcontainer = "130-9999999"; lost.host = "OLDPC";
+            update.replacement = true; update.cmcontainer = "130-1000001";
+            lan.deactivatable = true; lan.cmcontainer = "130-1000002";
+            pending.cmcontainer = "130-1000001";
+            CodeMeterWrapper.TicketInfo info = new CodeMeterWrapper.TicketInfo(Ticket, new[] { free1, free2, lost, update, lan, pending });
+
+            WizardUi.Open();
+            WizardFrame.urlGatewayServer = "http://127.0.0.1:18795/lc-prod/gateways/";
+            WelcomePage.WorkerData data = WizardFrame.welcomePage.workerData;
+            data.ticket = Ticket;
+            data.ticketInfo = info;
+            data.returnValue = CodeMeterWrapper.ReturnType.Ok;
+            WizardUi.AnswerBoxes(DialogResult.OK);
+            WizardUi.Call(WizardFrame.welcomePage, "getTicketInfoWorker_RunWorkerCompleted", null, new RunWorkerCompletedEventArgs(data, null, false));
+            Assert.Equal(new[] { Text("~LicenseUpdateAvailable") }, WizardUi.Boxes);
+            BackgroundWorker search = WizardUi.Get<BackgroundWorker>(WizardFrame.licensesPage, "waitingForServersWorker");
+            Assert.True(WizardUi.PumpUntil(() => !search.IsBusy));
+            WizardUi.PumpUntil(() => false, 300);
+            return WizardFrame.licensesPage.licensesGridView;
+        }
+
+        static void ClickAction(int row)
+        {
+            WizardUi.Call(WizardFrame.licensesPage, "licensesGridView_CellMouseClick", null,
+                new DataGridViewCellMouseEventArgs(4, row, 1, 1, new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0)));
+        }
+
+        /// <summary>Runs the page's action and returns the error dialog's text when it is done.</summary>
+        static string RunUntilErrorDialog(WizardPage page)
+        {
+            WizardUi.AnswerBoxes(DialogResult.OK);
+            WizardUi.Click(page, "nextButton_Click");
+            Assert.True(WizardUi.PumpUntil(() => WizardUi.Boxes.Count > 0));
+            return WizardUi.Boxes.Single();
+        }
+
+        [Fact]
+        public void LicensesPageShowsEachLicenseWithCountServerAndAction()
+        {
+            WizardUi.Run(() =>
+            {
+                DataGridView grid = OpenLicensesPage();
+                string local = WizardFrame.GetLocalComputerString();
+                Assert.Equal(new[]
+                {
+                    "Free|2|||Activate",
+                    "Lost|1|130-9999999|OLDPC|Restore",
+                    "Renewal|1|130-1000001|" + local + "|Update",
+                    "InLan|1|130-1000002|LICSERVER1 (127.0.0.2)|Deactivate / Re-host",
+                    "Pending|1|130-1000001|" + local + "|Continue activation",
+                }, grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))));
+                WizardUi.Close(WizardFrame.frame);
+            });
+        }
+
+        [Fact]
+        public void ActivationOnALanServerEndsInTheGatewayRefusal()
+        {
+            WizardUi.Run(() =>
+            {
+                OpenLicensesPage();
+                ClickAction(0);
+                Assert.True(WizardFrame.numOfLicsToActivatePage.Visible);
+                WizardFrame.numOfLicsToActivatePage.numOfChosenlicensesNumUD.Value = 1;
+                WizardUi.Click(WizardFrame.numOfLicsToActivatePage, "nextButton_Click");
+                CheckedListBox servers = WizardUi.Get<CheckedListBox>(WizardFrame.localOrLanPage, "serversCheckedListBox");
+                Assert.True(WizardUi.PumpUntil(() => servers.Items.Count == 3));
+                servers.SelectedIndex = 1;
+                WizardUi.Click(WizardFrame.localOrLanPage, "nextButton_Click");
+                CheckedListBox dongles = WizardUi.Get<CheckedListBox>(WizardFrame.actOrDonglePage, "dongleListBox");
+                Assert.True(WizardUi.PumpUntil(() => dongles.Items.Count == 1));
+                Assert.Equal("3-3000001 / LICSERVER1 (127.0.0.2)", dongles.Items[0].ToString());
+                WizardUi.Get<RadioButton>(WizardFrame.actOrDonglePage, "softwareRadioButton").Checked = true;
+                WizardUi.Click(WizardFrame.actOrDonglePage, "nextButton_Click");
+                Assert.True(WizardFrame.activationPage.Visible);
+                Assert.Equal(1, WizardFrame.numOfChosenLics);
+                Assert.Equal(Text("~CodemeterActivationOnServerFailed"), RunUntilErrorDialog(WizardFrame.activationPage));
+                Assert.Equal("130-1000002", WizardUi.Get<Label>(WizardFrame.activationPage, "serialLabel").Text);
+                WizardUi.Close(WizardFrame.frame);
+            });
+        }
+
+        [Fact]
+        public void UpdateOfAReplacementLicenseEndsInTheGatewayRefusal()
+        {
+            WizardUi.Run(() =>
+            {
+                OpenLicensesPage();
+                ClickAction(2);
+                Assert.True(WizardFrame.activationPage.Visible);
+                Assert.Equal("130-1000001", WizardFrame.currentContainer.serial);
+                Assert.Equal(Text("~CodemeterActivationOnServerFailed"), RunUntilErrorDialog(WizardFrame.activationPage));
+                WizardUi.Close(WizardFrame.frame);
+            });
+        }
+
+        [Fact]
+        public void DeactivationOnTheLanServerEndsInTheGatewayRefusal()
+        {
+            WizardUi.Run(() =>
+            {
+                OpenLicensesPage();
+                ClickAction(3);
+                Assert.True(WizardFrame.borrowOrDeactivatePage.Visible);
+                WizardUi.Click(WizardFrame.borrowOrDeactivatePage, "nextButton_Click");
+                Assert.True(WizardFrame.deActivationPage.Visible);
+                Assert.Equal("127.0.0.2", WizardFrame.currentServer.ipAddress);
+                Assert.Equal(Text("~CodemeterDeActivationOnServerFailed"), RunUntilErrorDialog(WizardFrame.deActivationPage));
+                WizardUi.Close(WizardFrame.frame);
+            });
+        }
+
+        [Fact]
+        public void ContinuingAnUnconfirmedActivationEndsInTheGatewayRefusal()
+        {
+            WizardUi.Run(() =>
+            {
+                OpenLicensesPage();
+                ClickAction(4);
+                Assert.True(WizardFrame.confirmActivationPage.Visible);
+                Assert.Equal(Text("~CodemeterCannotDownloadRau"), RunUntilErrorDialog(WizardFrame.confirmActivationPage));
+                WizardUi.Close(WizardFrame.frame);
+            });
+        }
+
+        [Fact]
+        public void LanguageChoiceTranslatesTheWizard()
+        {
+            WizardUi.Run(() =>
+            {
+                WizardFrame frame = WizardUi.Open();
+                WizardUi.Get<ComboBox>(WizardFrame.welcomePage, "languageComboBox").SelectedIndex = 0;
+                Assert.Equal("DE", WizardFrame.translationTable.currentLanguage.langXmlCode);
+                Assert.Equal("Lizenzaktivierungs-Assistent", frame.Text);
+                Assert.Equal("Weiter >", WizardUi.Get<Button>(WizardFrame.welcomePage, "nextButton").Text);
+                Assert.Equal("Lizenz auswählen", WizardUi.Get<Label>(WizardFrame.licensesPage, "headerLabel").Text);
+                WizardUi.Close(frame);
+            });
+        }
+
+        [Fact]
+        public void LanServersAreDiscoveredWithoutTheLocalHost()
+        {
+            WizardUi.Run(() =>
+            {
+                WizardFrame frame = WizardUi.Open();
+                Assert.Equal(new[] { "LICSERVER1 (127.0.0.2)", "OLDSERVER (127.0.0.3)" }, WizardFrame.foundServers.Select(s => s.ToString()));
+                WizardUi.Close(frame);
+            });
+        }
+
+        [Fact]
+        public void QuitAsksAndClosesWithOkOnlyOnYes()
+        {
+            WizardUi.Run(() =>
+            {
+                WizardFrame frame = WizardUi.Open();
+                WizardUi.AnswerBoxes(DialogResult.No);
+                WizardUi.Click(WizardFrame.welcomePage, "quitButton_Click");
+                Assert.Equal(new[] { Text("~QuestionExitActivationWizard") }, WizardUi.Boxes);
+                Assert.True(frame.Visible);
+                WizardUi.AnswerBoxes(DialogResult.Yes);
+                WizardUi.Click(WizardFrame.welcomePage, "quitButton_Click");
+                Assert.False(frame.Visible);
+                Assert.Equal(DialogResult.OK, frame.DialogResult);
+            });
+        }
+
+        [Fact]
+        public void HelpGoesToTheHostWithLanguageAndPageId()
+        {
+            WizardUi.Run(() =>
+            {
+                List<string> asked = new List<string>();
+                WizardFrame frame = WizardUi.Open(new string[0], (lang, id) => asked.Add(lang + " " + id));
+                WizardUi.Call(frame, "WizardFrame_HelpButtonClicked", frame, new CancelEventArgs());
+                Assert.Equal(new[] { "ENUS activation-wizard-welcome" }, asked);
+                WizardUi.Close(frame);
+            });
+        }
+
+        [Fact]
+        public void TicketLookupRefusedByTheGatewayIsReported()
+        {
+            standIns.Value.ToString();
+            WizardUi.Run(() =>
+            {
+                WizardFrame frame = WizardUi.Open("ticket=" + Ticket);
+                WizardUi.AnswerBoxes(DialogResult.OK);
+                WizardUi.Click(WizardFrame.welcomePage, "nextButton_Click");
+                Assert.True(WizardUi.PumpUntil(() => WizardUi.Boxes.Count > 0));
+                Assert.Equal(new[] { Text("~MessageCannotAccessLicenseServer") }, WizardUi.Boxes);
+                Assert.False(WizardFrame.licensesPage.Visible);
+                Assert.True(WizardUi.Get<TextBox>(WizardFrame.welcomePage, "ticket1_tb").Enabled);
+                WizardUi.Close(frame);
+            });
+        }
+
+        [Fact]
+        public void WebDepotOfTheTicketIsLookedUp()
+        {
+            string attributeServer = standIns.Value;
+            WizardUi.Run(() =>
+            {
+                WizardFrame frame = WizardUi.Open("ticket=" + Ticket);
+                WizardUi.AnswerBoxes(DialogResult.OK);
+                Button open = WizardUi.Get<Button>(WizardFrame.welcomePage, "openBrowserButton");
+                WizardUi.Click(WizardFrame.welcomePage, "OpenBrowserButton_Click");
+                Assert.True(WizardUi.PumpUntil(() => open.Enabled && !WizardUi.Get<BackgroundWorker>(WizardFrame.welcomePage, "getTicketInfoWorker").IsBusy));
+                Assert.Equal(attributeServer + "depot/get?id=%ID%", WizardFrame.urlLicenseCentralForTicket);
+                Assert.Empty(WizardUi.Boxes);
+                WizardUi.Close(frame);
+            });
+        }
+
+        [Fact]
+        public void OutdatedRuntimeOnTheChosenServerOffersItsDownloadLink()
+        {
+            string attributeServer = standIns.Value;
+            WizardUi.Run(() =>
+            {
+                WizardFrame frame = WizardUi.Open();
+                WizardFrame.currentLicense = new CodeMeterWrapper.AggregatedLicenses { name = "P", licenseCount = 1 };
+                LocalOrLanPage page = WizardFrame.localOrLanPage;
+                page.Show();
+                CheckedListBox servers = WizardUi.Get<CheckedListBox>(page, "serversCheckedListBox");
+                Assert.True(WizardUi.PumpUntil(() => servers.Items.Count == 3));
+                servers.SelectedIndex = 2;
+                WizardUi.AnswerBoxes(DialogResult.Yes);
+                WizardUi.Click(page, "nextButton_Click");
+                Assert.Equal(new[] { Text("~WrongCodemeterRuntimeVersionOnServer") }, WizardUi.Boxes);
+                Assert.True(WizardUi.PumpUntil(() => WizardUi.Get<Button>(page, "nextButton").Enabled));
+                Assert.Equal(attributeServer + "runtime/download?lang=en", WizardFrame.codemeterRuntimeUrl);
+                Assert.True(page.Visible);
+                WizardUi.Close(frame);
+            });
+        }
+
+        [Fact]
+        public void SilentModeEndsInTheGatewayRefusalAndWritesItsLog()
+        {
+            standIns.Value.ToString();
+            string log = "/tmp/vellazo_silent_test.log";
+            File.Delete(log);
+            WizardUi.Reset();
+            typeof(WizardFrame).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "/qn", "ticket=" + Ticket, "logfile=" + log } });
+            Assert.Null(WizardFrame.frame);
+            Assert.Contains("refuse", File.ReadAllText(log), StringComparison.OrdinalIgnoreCase);
+            WizardUi.Reset();
+        }
+
+        [Theory]
+        [InlineData("", 0)]
+        [InlineData(" ,;\t", 0)]
+        [InlineData(Ticket + ", " + Ticket, -2)]
+        public void UpdateSubscriptionsLicensesReturnsItsCode(string tickets, int code)
+        {
+            standIns.Value.ToString();
+            WizardUi.Reset();
+            Assert.Equal(code, WizardFrame.UpdateSubscriptionsLicenses(tickets, null, "DE"));
+            WizardUi.Reset();
+        }
+    }
+}
