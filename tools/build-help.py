@@ -3,7 +3,7 @@
 
 One page fs_<id>.htm per topic id of EvviVan's HelpMapping<LANG> table, titled with its topic,
 with an anchor named by the help key (ASHtmlHelp opens fs_<id>.htm#<key>) and an [ALIAS]/[MAP]
-section so that a page opens by its context id (xchm -c <id>). Needs chmcmd (apt: fp-utils).
+section so that a page opens by its context id (xchm -c <id>). Needs chmcmd (apt: fp-utils) and unshare.
 Run: python3 tools/build-help.py
 """
 import html, os, re, shutil, subprocess, tempfile
@@ -77,7 +77,7 @@ def build(lang, lcid, title, work):
     with open(os.path.join(work, "help.hhp"), "w", encoding="ascii") as f:
         f.write("[OPTIONS]\nCompatibility=1.1 or later\nCompiled file=%s\nDefault topic=%s\n"
                 "Language=%s\nTitle=%s\n\n[FILES]\n%s\n\n[ALIAS]\n%s\n\n[MAP]\n%s\n"
-                % (chm, files[0], lcid, ascii_html(title), "\n".join(files),
+                % (chm, files[0], lcid, title, "\n".join(files),
                    "\n".join("IDH_%d=fs_%d.htm" % (id, id) for id, _ in table),
                    "\n".join("#define IDH_%d %d" % (id, id) for id, _ in table)))
     # chmcmd 3.2.2 records each context id's page under the project's absolute folder, which no

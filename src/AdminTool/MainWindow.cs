@@ -151,7 +151,7 @@ namespace AdminTool
             fGroupList.DoubleClick += (s, e) => fGroupPassword();
 
             fUserList = new ListView { Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, HideSelection = false };
-            foreach (string key in new[] { "~UserName", "~GroupName", "~Online", "~Locked" })
+            foreach (string key in new[] { "~Users", "~GroupName", "~Online", "~Locked" })
                 fUserList.Columns.Add(key, 150);
             fUserList.DoubleClick += (s, e) => OpenChatWithSelectedUser();
 
@@ -245,13 +245,12 @@ namespace AdminTool
         /// <summary>
         /// Registers the admin licence with the server. Only a successful reply unlocks the window.
         /// </summary>
-        internal bool Login(string licenseId, string password, string hash, out string error)
+        internal JsonRegisterTokenReply Login(string licenseId, string password, string hash, out string error)
         {
             var reply = Query<JsonRegisterTokenReply>(new JsonAdminRegisterTokenQuery(licenseId, password, hash), out error);
-            if (reply == null || reply.Status != 0)
-                return false;
-            OnLoggedIn(reply);
-            return true;
+            if (fSucceeded(reply))
+                OnLoggedIn(reply);
+            return reply;
         }
 
         private void fLogin()
@@ -266,11 +265,8 @@ namespace AdminTool
                 if (dialog.ShowDialog(this) != DialogResult.OK)
                     return;
                 string error;
-                if (!Login(dialog.FirstValue, dialog.SecondValue, fLoginArgs?[2], out error))
-                {
+                if (!fCheck(Login(dialog.FirstValue, dialog.SecondValue, fLoginArgs?[2], out error), error))
                     fStatusLabel.Text = error;
-                    ErrorDialog.ShowWarning(ASLang.Translate("~RequestProcessingErrorOccurred_0_1"), null, error);
-                }
             }
         }
 

@@ -20,6 +20,8 @@ namespace AdminTool
                 ServicePointManager.Expect100Continue = false;
                 ErrorDialog.WindowTitle = MainWindow.APP_TITLE;
                 System.Windows.Forms.Application.EnableVisualStyles();
+                // F1 in a dialog reaches its HelpRequested under Mono too.
+                Application.AddMessageFilter(new HelpKeyFilter());
                 try
                 {
                     // This throws InvalidOperationException once a window has been created.

@@ -570,6 +570,7 @@ namespace VellaZo
                     // Reset before each fill, which sets them again for each category found.
                     freeLicenseAvailable = false;
                     replacementLicenseAvailable = false;
+                    licenseToReactivatedAvailable = false;
 
                     fillLicensesInGridView();
 

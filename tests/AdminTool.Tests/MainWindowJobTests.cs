@@ -20,7 +20,7 @@ namespace AdminTool.Tests
         public void LoginAndAccountCreationAreRefusedAndTheWindowStaysLocked()
         {
             string error;
-            Assert.False(Window.Login("RLA-ADMIN-0001", "admin-pass-1", null, out error));
+            Assert.NotEqual(0, Window.Login("RLA-ADMIN-0001", "admin-pass-1", null, out error).Status);
             Assert.Contains("licence decision", error);
 
             var reply = Window.CreateAccount("newadmin", "password123", "AAAAA-BBBBB-CCCCC-DDDDD-EEEEE", out error);
@@ -282,6 +282,10 @@ namespace AdminTool.Tests
 
             var chatOutput = (RichTextBox)Field(tabs.TabPages[Ben].Tag, "chatOutput");
             Assert.True(PumpUntil(() => chatOutput.Text.Contains("Hello admin"), 15000), chatOutput.Text);
+            Assert.Equal("Ben Becker", Window.ChatWindow.GetUsernameForGuid(Ben));
+            // The monitor's notice that the users see the admin online reaches the status bar.
+            var status = (ToolStripStatusLabel)Field(Window, "fStatusLabel");
+            Assert.True(PumpUntil(() => status.Text == ASLang.Translate("~AdminOnline"), 5000), status.Text);
         }
     }
 }

@@ -37,7 +37,7 @@ namespace AdminTool.Tests
         {
             ManageLicenses(dialog =>
             {
-                Assert.True(PumpUntil(() => Rows(dialog).Length > 0, 5000));
+                Call(dialog, "OnActivated", EventArgs.Empty); // as a window manager would (Xvfb has none)
                 var rows = Rows(dialog);
                 Assert.Equal(new[] { Removeable, Activateable }, rows.Select(r => r.Text));
                 Assert.Equal("20 " + ASLang.Translate("~Licenses"), rows[0].SubItems[3].Text);
@@ -75,6 +75,25 @@ namespace AdminTool.Tests
             }));
             Assert.Contains("licence decision", message);
             Assert.Equal(2, ServerTicketCount());
+        }
+
+        [Fact]
+        public void TheActivationWizardStartsForTheSelectedTicket()
+        {
+            string ticket = null;
+            ManageLicenses(dialog =>
+            {
+                Click(dialog, "buttonRefreshTicketList_Click");
+                Select(List(dialog, "listViewTickets"), Activateable);
+                Steps(() => Click(dialog, "buttonStartActivationWizzard_Click"), form =>
+                {
+                    if (!(form is VellaZo.WizardFrame))
+                        return false;
+                    ticket = VellaZo.WizardFrame.cl_ticket;
+                    return true;
+                });
+            });
+            Assert.Equal(Activateable, ticket);
         }
 
         [Theory]

@@ -29,6 +29,12 @@ namespace VellaZo.Tests
 
         static string Text(string key) { return WizardFrame.GetTranslation(key); }
 
+        static Lic NewLic(uint id, string name, string state, string container = null)
+        {
+            return new Lic { licenseId = id, name = name, state = state, cmcontainer = container, containerTypes = {
+                new CodeMeterWrapper.ContainerType { firmCode = 6000020, cmActId = "1000" }, new CodeMeterWrapper.ContainerType { firmCode = 6000020, dongle = true } } };
+        }
+
         /// <summary>
         /// Past the refused lookup: a ticket of five products (free, lost container, update,
         /// activated on the LAN server, unconfirmed) is handed to the welcome page's completion
@@ -37,30 +43,30 @@ namespace VellaZo.Tests
         static DataGridView OpenLicensesPage()
         {
             standIns.Value.ToString();
-            Func<uint, string, string, Lic> lic = (id, name, state) => new Lic { licenseId = id, name = name, state = state, containerTypes = {
-                new CodeMeterWrapper.ContainerType { firmCode = 6000020, cmActId = "1000" }, new CodeMeterWrapper.ContainerType { firmCode = 6000020, dongle = true } } };
-            Lic lost = lic(3, "Lost", "Activated"), update = lic(4, "Renewal", "Activated"), lan = lic(5, "InLan", "Activated"), pending = lic(6, "Pending", "NotConfirmed");
-            Lic free1 = lic(1, "Free", "NotActivated"), free2 = lic(2, "Free", "NotActivated");
-            free1.cmcontainer = free2.cmcontainer = ""; // a free licence is listed without a container
-            lost.reactivatable = true; lost.cmcontainer = "130-9999999"; lost.host = "OLDPC";
-            update.replacement = true; update.cmcontainer = "130-1000001";
-            lan.deactivatable = true; lan.cmcontainer = "130-1000002";
-            pending.cmcontainer = "130-1000001";
-            CodeMeterWrapper.TicketInfo info = new CodeMeterWrapper.TicketInfo(Ticket, new[] { free1, free2, lost, update, lan, pending });
-
+            Lic lost = NewLic(3, "Lost", "Activated", "130-9999999"), update = NewLic(4, "Renewal", "Activated", "130-1000001"), lan = NewLic(5, "InLan", "Activated", "130-1000002");
+            lost.reactivatable = true;
+            lost.host = "OLDPC";
+            update.replacement = true;
+            lan.deactivatable = true;
             WizardUi.Open();
             WizardFrame.urlGatewayServer = "http://127.0.0.1:18795/lc-prod/gateways/";
+            HandOver(new[] { NewLic(1, "Free", "NotActivated"), NewLic(2, "Free", "NotActivated"), lost, update, lan, NewLic(6, "Pending", "NotConfirmed", "130-1000001") });
+            Assert.Equal(new[] { Text("~LicenseUpdateAvailable") }, WizardUi.Boxes);
+            return WizardFrame.licensesPage.licensesGridView;
+        }
+
+        /// <summary>Hands the ticket's licences to the welcome page as a successful lookup does.</summary>
+        static void HandOver(Lic[] licenses)
+        {
             WelcomePage.WorkerData data = WizardFrame.welcomePage.workerData;
             data.ticket = Ticket;
-            data.ticketInfo = info;
+            data.ticketInfo = new CodeMeterWrapper.TicketInfo(Ticket, licenses);
             data.returnValue = CodeMeterWrapper.ReturnType.Ok;
             WizardUi.AnswerBoxes(DialogResult.OK);
             WizardUi.Call(WizardFrame.welcomePage, "getTicketInfoWorker_RunWorkerCompleted", null, new RunWorkerCompletedEventArgs(data, null, false));
-            Assert.Equal(new[] { Text("~LicenseUpdateAvailable") }, WizardUi.Boxes);
             BackgroundWorker search = WizardUi.Get<BackgroundWorker>(WizardFrame.licensesPage, "waitingForServersWorker");
             Assert.True(WizardUi.PumpUntil(() => !search.IsBusy));
             WizardUi.PumpUntil(() => false, 300);
-            return WizardFrame.licensesPage.licensesGridView;
         }
 
         static void ClickAction(int row)
@@ -93,6 +99,21 @@ namespace VellaZo.Tests
                     "InLan|1|130-1000002|LICSERVER1 (127.0.0.2)|Deactivate / Re-host",
                     "Pending|1|130-1000001|" + local + "|Continue activation",
                 }, grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))));
+                WizardUi.Close(WizardFrame.frame);
+            });
+        }
+
+        [Fact]
+        public void NoFreeLicenseWarningDoesNotDependOnAnEarlierTicket()
+        {
+            WizardUi.Run(() =>
+            {
+                OpenLicensesPage();
+                WizardUi.Click(WizardFrame.licensesPage, "previousButton_Click");
+                Lic lan = NewLic(7, "InLan", "Activated", "130-1000002");
+                lan.deactivatable = true;
+                HandOver(new[] { lan });
+                Assert.Equal(new[] { Text("~NoFreeLicensesAvailable") }, WizardUi.Boxes);
                 WizardUi.Close(WizardFrame.frame);
             });
         }
@@ -251,7 +272,8 @@ namespace VellaZo.Tests
                 Button open = WizardUi.Get<Button>(WizardFrame.welcomePage, "openBrowserButton");
                 WizardUi.Click(WizardFrame.welcomePage, "OpenBrowserButton_Click");
                 Assert.True(WizardUi.PumpUntil(() => open.Enabled && !WizardUi.Get<BackgroundWorker>(WizardFrame.welcomePage, "getTicketInfoWorker").IsBusy));
-                Assert.Equal(attributeServer + "depot/get?id=%ID%", WizardFrame.urlLicenseCentralForTicket);
+                // the depot of the gateway pair that the probe (always refused) left remembered
+                Assert.Contains(WizardFrame.urlLicenseCentralForTicket, new[] { attributeServer + "depot/get?id=%ID%", attributeServer + "depotfd/get?id=%ID%" });
                 Assert.Empty(WizardUi.Boxes);
                 WizardUi.Close(frame);
             });
