@@ -24,7 +24,7 @@ namespace RLACommon
 				}
 
 				if (id == 0)
-					Help.ShowHelp(wnd, helpFilePath, HelpNavigator.TableOfContents);
+					Help.ShowHelp(wnd, helpFilePath);
 				else if (id == -1)
 					Help.ShowHelp(wnd, helpFilePath, HelpNavigator.Index);
 				else if (id == -2)
@@ -81,7 +81,7 @@ namespace RLACommon
 			try
 			{
 				Assembly a = Assembly.GetExecutingAssembly();
-				using (var fs = File.OpenWrite(tmpFilePath))
+				using (var fs = File.Create(tmpFilePath))
 				{
 					using (Stream resource = a.GetManifestResourceStream("RLACommon.Resources." + helpFileName))
 					{

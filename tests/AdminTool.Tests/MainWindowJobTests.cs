@@ -227,6 +227,29 @@ namespace AdminTool.Tests
         }
 
         [Fact]
+        public void HelpOpensTheTopicOfItsKey()
+        {
+            string viewer = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "admintool-help-viewer.sh");
+            string record = viewer + ".args";
+            System.IO.File.Delete(record);
+            System.IO.File.WriteAllText(viewer, "#!/bin/sh\necho \"$1\" > " + record + "\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + viewer).WaitForExit();
+            string old = Environment.GetEnvironmentVariable("MONO_HELP_VIEWER");
+            Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
+            try
+            {
+                var help = (ToolStripMenuItem)Window.MainMenuStrip.Items[4];
+                help.DropDownItems[0].PerformClick();
+                Assert.True(PumpUntil(() => System.IO.File.Exists(record), 5000));
+                Assert.Contains("LicenseManagerENUS.chm::/fs_2.htm", System.IO.File.ReadAllText(record));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", old);
+            }
+        }
+
+        [Fact]
         public void ManageProfilesOpensWithTheLicencesProfiles()
         {
             LogIn();

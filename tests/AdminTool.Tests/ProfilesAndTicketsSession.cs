@@ -45,15 +45,14 @@ namespace AdminTool.Tests
                         if (form != null)
                         {
                             next++;
-                            if (form.DialogResult == DialogResult.None)
-                                form.DialogResult = DialogResult.Cancel;
+                            Cancel(form);
                         }
                     }
                     if (++ticks > 200)
                     {
                         timer.Stop();
                         foreach (Form f in shown)
-                            f.DialogResult = DialogResult.Cancel;
+                            Cancel(f);
                     }
                 };
                 timer.Start();
@@ -62,6 +61,18 @@ namespace AdminTool.Tests
             if (failure != null)
                 throw failure;
             Assert.Equal(steps.Length, next);
+        }
+
+        /// <summary>
+        /// Cancels a form left open, from the message loop: closing may ask a question itself.
+        /// </summary>
+        private static void Cancel(Form form)
+        {
+            form.BeginInvoke((MethodInvoker)(() =>
+            {
+                if (form.Visible && form.DialogResult == DialogResult.None)
+                    form.DialogResult = DialogResult.Cancel;
+            }));
         }
 
         /// <summary>

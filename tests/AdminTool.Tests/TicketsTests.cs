@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using RLACommon;
@@ -81,6 +82,8 @@ namespace AdminTool.Tests
         public void TheActivationWizardStartsForTheSelectedTicket()
         {
             string ticket = null;
+            var log = new StringWriter();
+            Server.Log = TextWriter.Synchronized(log);
             ManageLicenses(dialog =>
             {
                 Click(dialog, "buttonRefreshTicketList_Click");
@@ -91,9 +94,10 @@ namespace AdminTool.Tests
                         return false;
                     ticket = VellaZo.WizardFrame.cl_ticket;
                     return true;
-                });
+                }, Press("Yes")); // leave the wizard: it then ends with OK
             });
             Assert.Equal(Activateable, ticket);
+            Assert.Contains("CheckAndUpdateRlaLicense", log.ToString());
         }
 
         [Theory]

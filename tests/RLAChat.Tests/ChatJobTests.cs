@@ -103,6 +103,7 @@ namespace RLAChat.Tests
             Call(Chat(admin, BenGuid), "chatOutput_MouseUp", output, new MouseEventArgs(MouseButtons.Left, 1, at.X, at.Y + 2, 0));
             Assert.Equal("report body", File.ReadAllText(saved));
             Assert.Equal(saved, Registry.GetValue(ChatKey, "FileDownload", null));
+            Directory.Delete(dir, true);
         }
 
         [Fact]

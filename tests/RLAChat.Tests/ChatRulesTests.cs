@@ -33,10 +33,12 @@ namespace RLAChat.Tests
             Assert.Equal(expectedTabs, Tabs(window).TabCount);
         }
 
-        [Fact]
-        public void PollIntervalFollowsTheOpenConversation()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]  // the host has not loaded a server list yet: the default timers
+        public void PollIntervalFollowsTheOpenConversation(bool serverListLoaded)
         {
-            var admin = Window(true);
+            var admin = Window(true, serverListLoaded ? Web : new RLAWebClient("/rla/"));
             admin.StartMonitoring(AdminToken, AdminSecret);
             Assert.Equal(10000, admin.MessageMonitor.Interval);
 

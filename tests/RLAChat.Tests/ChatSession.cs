@@ -45,6 +45,11 @@ namespace RLAChat.Tests
             AdminToken = init.Token;
             AdminSecret = init.Secret;
 
+            SaveDefaultOptions();
+        }
+
+        private static void SaveDefaultOptions()
+        {
             object settings = Settings;
             foreach (string option in new[] { "SoundOnChatMsg", "SoundOnConversation", "BringToForeground" })
                 settings.GetType().GetProperty(option).SetValue(settings, true);
@@ -63,6 +68,7 @@ namespace RLAChat.Tests
                 form.Dispose();
             }
             Server.Dispose();
+            SaveDefaultOptions();
         }
 
         /// <summary>Globals.Settings, the chat options of RLAChat.</summary>
@@ -71,10 +77,10 @@ namespace RLAChat.Tests
             get { return typeof(ChatWindow).Assembly.GetType("RLAChat.Globals").GetField("Settings").GetValue(null); }
         }
 
-        protected ChatWindow Window(bool isAdmin)
+        protected ChatWindow Window(bool isAdmin, RLAWebClient web = null)
         {
-            var window = isAdmin ? new ChatWindow(null, null, Web, null, "Admin Anna", true)
-                                 : new ChatWindow(null, null, Web, BenGuid, "Ben Becker", false);
+            var window = isAdmin ? new ChatWindow(null, null, web ?? Web, null, "Admin Anna", true)
+                                 : new ChatWindow(null, null, web ?? Web, BenGuid, "Ben Becker", false);
             fForms.Add(window);
             return window;
         }
