@@ -123,7 +123,7 @@ namespace AdminTool
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-            this.Text = "~ButtonAddTicket";
+            this.Text = "~TitleAddTicket";
             this.ResumeLayout(false);
             this.PerformLayout();
         }

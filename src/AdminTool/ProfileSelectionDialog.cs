@@ -159,7 +159,7 @@ namespace AdminTool
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
-            this.Text = "~UploadNewProfile";
+            this.Text = "~TitleSelectProfile";
             this.ResumeLayout(false);
         }
     }
