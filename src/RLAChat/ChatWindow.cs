@@ -691,6 +691,9 @@ namespace RLAChat
 			{
 				try
 				{
+					// Mono without a sound device never ends a play; stopping the last one first
+					// keeps that to one play per sound.
+					sndPlayer.Stop();
 					sndPlayer.Play();
 				}
 				catch (Exception ex)

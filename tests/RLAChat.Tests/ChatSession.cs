@@ -65,8 +65,22 @@ namespace RLAChat.Tests
             foreach (var form in fForms)
             {
                 (form as ChatWindow)?.StopMonitoring();
+                // Under Mono without a sound device a SoundPlayer's play never ends: each one
+                // spins a core until stopped, which slows every later test.
+                if (form is ChatWindow)
+                    foreach (string sound in new[] { "fSoundNewChatMsg", "fSoundNewChatConv" })
+                        ((System.Media.SoundPlayer)Field(form, sound)).Stop();
                 form.Dispose();
             }
+            // A poll under way when its window closed must end at this test's server: the next
+            // test's server has the same port and seeded user tokens, so the stale poll would take
+            // that test's messages. Queries hold this lock while they run.
+            Web.Dispose();
+            object serverUse = Field(Web, "fServerUseLock");
+            bool idle = false;
+            Pump(() => idle || (idle = Monitor.TryEnter(serverUse)), 60000);
+            if (idle)
+                Monitor.Exit(serverUse);
             Server.Dispose();
             SaveDefaultOptions();
         }
