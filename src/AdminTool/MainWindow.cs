@@ -56,7 +56,7 @@ namespace AdminTool
             fScheduleItem, fGroupProfileItem, fManageProfilesItem, fChatItem, fSendMessageItem;
         private GroupListView fGroupList;
         private ListView fUserList;
-        private ToolStripStatusLabel fStatusLabel, fLicensesLabel;
+        private ToolStripStatusLabel fStatusLabel, fAdminStatusLabel, fLicensesLabel;
 
         #endregion
 
@@ -162,7 +162,9 @@ namespace AdminTool
             var status = new StatusStrip();
             fStatusLabel = new ToolStripStatusLabel { Spring = true, TextAlign = ContentAlignment.MiddleLeft };
             fLicensesLabel = new ToolStripStatusLabel();
+            fAdminStatusLabel = new ToolStripStatusLabel();
             status.Items.Add(fStatusLabel);
+            status.Items.Add(fAdminStatusLabel);
             status.Items.Add(fLicensesLabel);
 
             Controls.Add(split);
@@ -206,12 +208,6 @@ namespace AdminTool
 
         internal bool IsLoggedIn { get { return fLicense != null; } }
         internal GroupDictionary Groups { get { return fProdId.Groups; } }
-        internal UserList Users { get { return fUsers; } }
-        internal ProductId ProductId { get { return fProdId; } }
-        internal RLAWebClient WebClient { get { return fWebCl; } }
-        internal ChatWindow ChatWindow { get { return fChatWindow; } }
-        internal string Token { get { return fToken; } }
-        internal string Secret { get { return fSecret; } }
 
         private void fStart()
         {
@@ -643,22 +639,11 @@ namespace AdminTool
         internal string SelectedGroup
         {
             get { return fGroupList.SelectedItems.Count > 0 ? fGroupList.SelectedItems[0].Name : null; }
-            set
-            {
-                foreach (ListViewItem item in fGroupList.Items)
-                    item.Selected = item.Name == value;
-            }
         }
 
         internal List<User> SelectedUsers
         {
             get { return fUserList.SelectedItems.Cast<ListViewItem>().Select(i => (User)i.Tag).ToList(); }
-        }
-
-        internal void SelectUsers(IEnumerable<string> guids)
-        {
-            foreach (ListViewItem item in fUserList.Items)
-                item.Selected = guids.Contains(((User)item.Tag).Guid);
         }
 
         private void fChangeAdminName()
@@ -837,22 +822,12 @@ namespace AdminTool
 
         private void fAdminStatusChanged(object sender, AdminStatusEventArgs e)
         {
-            fStatusLabel.Text = ASLang.Translate(e.IsOnline ? "~AdminOnline" : "~AdminOffline");
+            fAdminStatusLabel.Text = ASLang.Translate(e.IsOnline ? "~AdminOnline" : "~AdminOffline");
         }
 
         #endregion
 
         #region Views
-
-        /// <summary>
-        /// Quota marks: a plus for each licence the group is sure of (minimum), a dash for each
-        /// further licence up to the maximum; at most 10 marks.
-        /// </summary>
-        internal static string QuotaMarks(int min, int max)
-        {
-            string marks = new string('+', Math.Max(0, min)) + (max > min ? new string('-', max - Math.Max(0, min)) : "");
-            return marks.Length > 10 ? marks.Substring(0, 10) : marks;
-        }
 
         private void fUpdateViews()
         {
@@ -868,7 +843,9 @@ namespace AdminTool
                 var item = new ListViewItem(new[]
                 {
                     entry.Key, members.Count.ToString(), members.Count(u => u.OnlineTime >= 0).ToString(),
-                    entry.Value.HasTimeSlots() ? "X" : "", expiration, profile, QuotaMarks(group.MinLicenses, group.MaxLicenses)
+                    entry.Value.HasTimeSlots() ? "X" : "", expiration, profile,
+                    // A plus for each licence the group is sure of, a dash for each further one up to the maximum.
+                    new string('+', group.MinLicenses) + new string('-', Math.Max(0, group.MaxLicenses - group.MinLicenses))
                 }) { Name = entry.Key, Selected = entry.Key == selectedGroup };
                 fGroupList.Items.Add(item);
             }

@@ -334,8 +334,9 @@ namespace RLAChat {
             // Mono's RichTextBox detects no "file:" links, so there a click on an attachment's
             // line opens it, as LinkClicked does on Windows.
             if (e.Button == MouseButtons.Left && chatOutput.SelectionLength == 0 && Type.GetType("Mono.Runtime") != null) {
-                var link = System.Text.RegularExpressions.Regex.Match(chatOutput.Lines[chatOutput.GetLineFromCharIndex(chatOutput.GetCharIndexFromPosition(e.Location))], "file:#[0-9]+");
-                if (link.Success) {
+                int line = chatOutput.GetLineFromCharIndex(chatOutput.GetCharIndexFromPosition(e.Location));
+                var link = line < chatOutput.Lines.Length ? System.Text.RegularExpressions.Regex.Match(chatOutput.Lines[line], "file:#[0-9]+") : null;
+                if (link != null && link.Success) {
                     fChatWindow.DownloadFileAttachment(link.Value);
                 }
             }

@@ -73,8 +73,6 @@ namespace RLAChat
 		readonly string fSenderGuid;
 		string fSenderName;
 		readonly bool fIsAdmin;
-		// Until the host has loaded a server list, the timers of a default server list apply.
-		static readonly RLAWebClient.TimeValues DEFAULT_TIMES = new RLAWebClient.TimeValues(10000, 2000, 300000, 10000, 10000, 120000);
 
 		List<AttachmentLink> fAttachments = new List<AttachmentLink>();
 		Dictionary<ChatControl, SplitChatWindow> fChatWindows = new Dictionary<ChatControl, SplitChatWindow>();
@@ -123,7 +121,7 @@ namespace RLAChat
 
 		public void StartMonitoring(string token, string secret)
 		{
-			RLAWebClient.TimeValues times = fWebCl.GetTimeValues() ?? DEFAULT_TIMES;
+			RLAWebClient.TimeValues times = fWebCl.GetTimeValues();
 			fMsgMonitor.Initialize(token, secret, times.InactiveChat);
 			fMsgMonitor.Start();
 		}
@@ -173,7 +171,7 @@ namespace RLAChat
 			if (string.IsNullOrEmpty(targetName) && fIsAdmin)
 				targetName = ASLang.Translate("~_Unknown_user_");
 
-			RLAWebClient.TimeValues times = fWebCl.GetTimeValues() ?? DEFAULT_TIMES;
+			RLAWebClient.TimeValues times = fWebCl.GetTimeValues();
 			// Opening a new conversation switches polling to the active-chat interval, whereas
 			// StartMonitoring uses the inactive one.
 			fMsgMonitor.Initialize(token, secret, times.ActiveChat);
@@ -516,7 +514,7 @@ namespace RLAChat
 			foreach (TabPage page in tabControl.TabPages)
 			{
 				var chatControl = (ChatControl)page.Tag;
-				RLAWebClient.TimeValues times = fWebCl.GetTimeValues() ?? DEFAULT_TIMES;
+				RLAWebClient.TimeValues times = fWebCl.GetTimeValues();
 				int newInterval = activeChat ? times.ActiveChat : times.InactiveChat;
 				fMsgMonitor.ChangeInterval(newInterval);
 			}

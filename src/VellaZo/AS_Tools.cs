@@ -9,14 +9,10 @@ namespace AS_Tools {
     /// </summary>
     public class Language {
         public readonly string nativeName;
-        public readonly string englishName;
-        public readonly string iso2;
         public readonly string langXmlCode;
 
         public Language( string nativeName, string englishName, string iso2, string unused, string langXmlCode) {
             this.nativeName = nativeName;
-            this.englishName = englishName;
-            this.iso2 = iso2;
             this.langXmlCode = langXmlCode;
         }
 

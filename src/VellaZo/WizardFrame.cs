@@ -349,10 +349,9 @@ namespace VellaZo {
                 }
                 else if (argLower.StartsWith("logfile"))
                 {
-                    // Split from the lower-cased argument, so the stored log file path is lower
-                    // case.
-                    string[] logFileArray = argLower.Split('=');
-                    if (logFileArray != null && logFileArray.Length == 2 && logFileArray[0].Trim() == "logfile" && !String.IsNullOrWhiteSpace(logFileArray[1]))
+                    // Split from the argument as given, so the log file path keeps its case.
+                    string[] logFileArray = arg.Split('=');
+                    if (logFileArray != null && logFileArray.Length == 2 && logFileArray[0].ToLower().Trim() == "logfile" && !String.IsNullOrWhiteSpace(logFileArray[1]))
                     {
                         cl_logFile = logFileArray[1].Trim();
                     }

@@ -58,7 +58,7 @@ namespace CodeMeterRuntime
 
     public class CmRuntime
     {
-        private const string CmActMask = "130";
+        private const string CmActMask = "1";
 
         private static readonly Dictionary<string, CmRuntime> opened = new Dictionary<string, CmRuntime>();
 

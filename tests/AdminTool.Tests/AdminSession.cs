@@ -61,6 +61,18 @@ namespace AdminTool.Tests
             return Field(Server, field);
         }
 
+        protected UserList Users { get { return (UserList)Field(Window, "fUsers"); } }
+        protected RLAChat.ChatWindow Chat { get { return (RLAChat.ChatWindow)Field(Window, "fChatWindow"); } }
+
+        /// <summary>
+        /// Selects the items of the window's list whose name or user GUID is one of keys.
+        /// </summary>
+        protected void Select(string list, params string[] keys)
+        {
+            foreach (ListViewItem item in ((ListView)Field(Window, list)).Items)
+                item.Selected = keys.Contains(item.Name) || keys.Contains((item.Tag as User)?.Guid);
+        }
+
         /// <summary>
         /// A field of the object, public or not.
         /// </summary>

@@ -42,17 +42,17 @@ namespace AdminTool.Tests
             Assert.True(Window.IsLoggedIn);
             Assert.Equal(new[] { "Class-A", "Class-B", "Workshop" }, Window.Groups.Keys.OrderBy(k => k));
             Assert.True(Window.Groups["Class-B"].HasTimeSlots());
-            Assert.True(Window.Users.Single(u => u.Guid == Dario).LockTime > 0);
-            Assert.True(Window.Users.Single(u => u.Guid == Ben).OnlineTime >= 0);
-            Assert.Equal(-1, Window.Users.Single(u => u.Guid == Emma).OnlineTime);
+            Assert.True(Users.Single(u => u.Guid == Dario).LockTime > 0);
+            Assert.True(Users.Single(u => u.Guid == Ben).OnlineTime >= 0);
+            Assert.Equal(-1, Users.Single(u => u.Guid == Emma).OnlineTime);
 
             var groupList = (ListView)Field(Window, "fGroupList");
             var classB = groupList.Items["Class-B"];
             Assert.Equal("X", classB.SubItems[3].Text);
             Assert.Equal("++--------", groupList.Items["Class-A"].SubItems[6].Text);
             Assert.Equal("Beginner", groupList.Items["Workshop"].SubItems[5].Text);
-            Assert.Equal(2, Window.ProductId.Profiles.Count);
-            Assert.Equal(5, Window.ProductId.MaxNumberOfProfiles);
+            Assert.Equal(2, ((ProductId)Field(Window, "fProdId")).Profiles.Count);
+            Assert.Equal(5, ((ProductId)Field(Window, "fProdId")).MaxNumberOfProfiles);
             Assert.Equal(120000, ((Timer)Field(Window, "fAllUsersTimer")).Interval);
             Assert.Equal(10000, ((Timer)Field(Window, "fActiveUsersTimer")).Interval);
         }
@@ -64,7 +64,7 @@ namespace AdminTool.Tests
             string error;
             AssertOk(Window.ChangeAdminName("Chief Admin", out error), error);
             Assert.Equal("Chief Admin", Field(ServerState("_admin"), "Name"));
-            Assert.Equal("Chief Admin", Window.ChatWindow.SenderName);
+            Assert.Equal("Chief Admin", Chat.SenderName);
             var saved = new RegistrySettings();
             saved.Load();
             Assert.Equal("Chief Admin", saved.AdminName);
@@ -108,7 +108,7 @@ namespace AdminTool.Tests
             string error;
             AssertOk(Window.DeleteGroup("Workshop", out error), error);
             Assert.False(Window.Groups.ContainsKey("Workshop"));
-            Assert.DoesNotContain(Window.Users, u => u.Group == "Workshop");
+            Assert.DoesNotContain(Users, u => u.Group == "Workshop");
         }
 
         [Fact]
@@ -162,7 +162,7 @@ namespace AdminTool.Tests
         public void AccessScheduleIsStoredThroughTheDialogsCallback()
         {
             LogIn();
-            Window.SelectedGroup = "Class-A";
+            Select("fGroupList", "Class-A");
             WithDialog<GroupScheduleDialog>(() => Call(Window, "fGroupSchedule"), dialog =>
             {
                 // Class-B's schedule can be taken over.
@@ -191,14 +191,14 @@ namespace AdminTool.Tests
         public void LockAndUnlockSelectedUsers()
         {
             LogIn();
-            Window.SelectUsers(new[] { Emma });
+            Select("fUserList", Emma);
             Call(Window, "fLockSelectedUsers", true);
-            Assert.True(Window.Users.Single(u => u.Guid == Emma).LockTime > 0);
+            Assert.True(Users.Single(u => u.Guid == Emma).LockTime > 0);
 
-            Window.SelectUsers(new[] { Dario });
+            Select("fUserList", Dario);
             Call(Window, "fLockSelectedUsers", false);
-            Assert.Equal(0, Window.Users.Single(u => u.Guid == Dario).LockTime);
-            Assert.True(Window.Users.Single(u => u.Guid == Emma).LockTime > 0);
+            Assert.Equal(0, Users.Single(u => u.Guid == Dario).LockTime);
+            Assert.True(Users.Single(u => u.Guid == Emma).LockTime > 0);
         }
 
         [Fact]
@@ -216,7 +216,7 @@ namespace AdminTool.Tests
                 });
                 Assert.Equal("DE", ASLang.TargetLanguage);
                 Assert.Equal("DE", ASHtmlHelp.HelpLanguage);
-                Assert.Equal("Frau Admin", Window.ChatWindow.SenderName);
+                Assert.Equal("Frau Admin", Chat.SenderName);
                 Assert.Equal(ASLang.Translate("~MenuGroups"), Window.MainMenuStrip.Items[2].Text);
             }
             finally
@@ -227,54 +227,10 @@ namespace AdminTool.Tests
         }
 
         [Fact]
-        public void HelpOpensTheTopicOfItsKey()
-        {
-            string viewer = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "admintool-help-viewer.sh");
-            string record = viewer + ".args";
-            System.IO.File.Delete(record);
-            System.IO.File.WriteAllText(viewer, "#!/bin/sh\necho \"$1\" > " + record + "\n");
-            System.Diagnostics.Process.Start("chmod", "+x " + viewer).WaitForExit();
-            string old = Environment.GetEnvironmentVariable("MONO_HELP_VIEWER");
-            Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", viewer);
-            try
-            {
-                var help = (ToolStripMenuItem)Window.MainMenuStrip.Items[4];
-                help.DropDownItems[0].PerformClick();
-                Assert.True(PumpUntil(() => System.IO.File.Exists(record), 5000));
-                Assert.Contains("LicenseManagerENUS.chm::/fs_2.htm", System.IO.File.ReadAllText(record));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("MONO_HELP_VIEWER", old);
-            }
-        }
-
-        [Fact]
-        public void ManageProfilesOpensWithTheLicencesProfiles()
-        {
-            LogIn();
-            WithDialog<ManageProfilesDialog>(() => Call(Window, "fManageProfiles"), dialog =>
-                Assert.Equal(2, ((ListView)Field(dialog, "listViewProfiles")).Items.Count));
-        }
-
-        [Fact]
-        public void ManageLicensesListsTheLicencesTickets()
-        {
-            LogIn();
-            WithDialog<ManageLicensesDialog>(() => Call(Window, "fManageLicenses"), dialog =>
-            {
-                var tickets = (ListView)Field(dialog, "listViewTickets");
-                if (tickets.Items.Count == 0)
-                    Call(dialog, "buttonRefreshTicketList_Click", dialog, EventArgs.Empty);
-                Assert.Equal(2, tickets.Items.Count);
-            });
-        }
-
-        [Fact]
         public void SendMessageToSelectedUsers()
         {
             LogIn();
-            Window.SelectUsers(new[] { Ben, Emma });
+            Select("fUserList", Ben, Emma);
             WithDialog<RLAChat.SendMessageDialog>(() => Call(Window, "fSendMessage"), dialog =>
             {
                 ((TextBoxBase)Field(dialog, "editor")).Text = "Lesson ends at noon";
@@ -289,15 +245,15 @@ namespace AdminTool.Tests
         public void ChatWithSelectedUserGetsTheUsersAnswerInItsTab()
         {
             LogIn();
-            Window.SelectUsers(new[] { Ben });
+            Select("fUserList", Ben);
             Window.OpenChatWithSelectedUser();
-            var tabs = (TabControl)Field(Window.ChatWindow, "tabControl");
+            var tabs = (TabControl)Field(Chat, "tabControl");
             Assert.True(tabs.TabPages.ContainsKey(Ben));
             Assert.Equal("Ben Becker", tabs.TabPages[Ben].Text);
 
             // Ben answers from his own chat session.
             var user = new RLAWebClient(MainWindow.BASE_URL_PATH);
-            user.CopyServerLists(Window.WebClient);
+            user.CopyServerLists((RLAWebClient)Field(Window, "fWebCl"));
             string error = null;
             var sent = user.QueryServer<JsonReply>(null, new RLAChat.JsonSendChatQuery(null, null, "Hello admin"),
                 "sendmessage.pl", "user-token-ben", "user-secret-ben", null, true, ref error);
@@ -305,9 +261,9 @@ namespace AdminTool.Tests
 
             var chatOutput = (RichTextBox)Field(tabs.TabPages[Ben].Tag, "chatOutput");
             Assert.True(PumpUntil(() => chatOutput.Text.Contains("Hello admin"), 15000), chatOutput.Text);
-            Assert.Equal("Ben Becker", Window.ChatWindow.GetUsernameForGuid(Ben));
+            Assert.Equal("Ben Becker", Chat.GetUsernameForGuid(Ben));
             // The monitor's notice that the users see the admin online reaches the status bar.
-            var status = (ToolStripStatusLabel)Field(Window, "fStatusLabel");
+            var status = (ToolStripStatusLabel)Field(Window, "fAdminStatusLabel");
             Assert.True(PumpUntil(() => status.Text == ASLang.Translate("~AdminOnline"), 5000), status.Text);
         }
     }

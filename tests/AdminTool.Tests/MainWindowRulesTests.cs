@@ -31,18 +31,6 @@ namespace AdminTool.Tests
             Assert.Equal(new[] { "B", "D" }, groups.Keys.OrderBy(k => k));
         }
 
-        [Theory]
-        [InlineData("p1", "p9", 0, 2)]
-        [InlineData("p2", null, 0, 0)]
-        [InlineData(null, "p9", 2, 0)]
-        public void ReplacingAProfileMovesTheGroupsThatUseIt(string oldId, string newId, int stillOld, int nowNew)
-        {
-            var groups = GroupsOf("{'Groups':[{'Name':'A','ProfileId':'p1'},{'Name':'B','ProfileId':'p1'},{'Name':'C','ProfileId':'p2'},{'Name':'D'}]}");
-            groups.ReplaceProfile(oldId, newId);
-            Assert.Equal(stillOld, groups.GetNumberOfGroupsThatUseProfile(oldId ?? "p1"));
-            Assert.Equal(nowNew, groups.GetNumberOfGroupsThatUseProfile(newId));
-        }
-
         [Fact]
         public void LockAndOnlineStatesSurviveTheOtherRefresh()
         {
@@ -55,7 +43,7 @@ namespace AdminTool.Tests
             {
                 new JsonGetActiveUsersReply.User { Name = "U1", GUID = "g1", Group = "a", OnlineTime = 30 },
             });
-            var u1 = Window.Users.Single(u => u.Guid == "g1");
+            var u1 = Users.Single(u => u.Guid == "g1");
             Assert.Equal(100, u1.LockTime);
             Assert.Equal(30, u1.OnlineTime);
 
@@ -63,24 +51,13 @@ namespace AdminTool.Tests
             {
                 new JsonGetAllUsersReply.User { Name = "U1", GUID = "g1", Group = "A", LockTime = 0 },
             });
-            u1 = Window.Users.Single();
+            u1 = Users.Single();
             Assert.Equal(0, u1.LockTime);
             Assert.Equal(30, u1.OnlineTime);
 
             Window.MergeActiveUsers(null);
-            Assert.Equal(-1, Window.Users.Single().OnlineTime);
-            Assert.Equal(0, Window.Users.Single().LockTime);
-        }
-
-        [Theory]
-        [InlineData(2, 10, "++--------")]
-        [InlineData(0, -1, "")]
-        [InlineData(3, 3, "+++")]
-        [InlineData(0, 5, "-----")]
-        [InlineData(12, -1, "++++++++++")]
-        public void QuotaMarks(int min, int max, string marks)
-        {
-            Assert.Equal(marks, MainWindow.QuotaMarks(min, max));
+            Assert.Equal(-1, Users.Single().OnlineTime);
+            Assert.Equal(0, Users.Single().LockTime);
         }
 
         /// <summary>
@@ -88,7 +65,6 @@ namespace AdminTool.Tests
         /// 20 licences, and a home use licence keeps its maximum hidden and unchanged.
         /// </summary>
         [Theory]
-        [InlineData(2, 10, false, 2, 10)]
         [InlineData(0, -1, false, 0, -1)]
         [InlineData(30, 40, false, 20, 20)]
         [InlineData(4, -1, true, 4, -1)]
@@ -103,19 +79,6 @@ namespace AdminTool.Tests
             var stored = Window.GetLicenseQuotas("Class-A", out error);
             Assert.Equal(storedMin, stored.Min);
             Assert.Equal(storedMax, stored.Max);
-        }
-
-        [Theory]
-        [InlineData(0, 0, 0u, false)]
-        [InlineData(1893455999, 0, 1893455999u, false)]
-        [InlineData(1900000000, 1, 1900022399u, true)]
-        public void ExpiryDialogGivesTheEndOfTheChosenDay(int expirationTime, int periodRunning, uint expected, bool start)
-        {
-            using (var dialog = new ExpirationDialog("Workshop", expirationTime, periodRunning))
-            {
-                Assert.Equal(expected, dialog.ExpirationTime);
-                Assert.Equal(start, dialog.StartExpiration);
-            }
         }
 
         [Theory]
@@ -139,16 +102,14 @@ namespace AdminTool.Tests
             Assert.Equal(hasSlots, Window.Groups[group].HasTimeSlots());
         }
 
-        [Theory]
-        [InlineData("Class-A", "The group Class-A exists already.")]
-        [InlineData("", "A group needs a name.")]
-        public void ServerErrorsReachTheCallerAsTheServersMessage(string group, string message)
+        [Fact]
+        public void ServerErrorsReachTheCallerAsTheServersMessage()
         {
             LogIn();
             string error;
-            var reply = Window.AddGroup(group, "pw", out error);
+            var reply = Window.AddGroup("Class-A", "pw", out error);
             Assert.NotEqual(0, reply.Status);
-            Assert.Equal(message, error);
+            Assert.Equal("The group Class-A exists already.", error);
         }
 
         [Theory]

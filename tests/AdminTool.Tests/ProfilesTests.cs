@@ -87,7 +87,7 @@ namespace AdminTool.Tests
                 Click(dialog, "buttonRefresh_Click");
                 Assert.Equal(new[] { "Beginner" }, Titles(dialog));
             });
-            Assert.Single(Window.ProductId.Profiles);
+            Assert.Single(((ProductId)Field(Window, "fProdId")).Profiles);
         }
 
         [Fact]

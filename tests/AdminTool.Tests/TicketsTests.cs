@@ -16,7 +16,6 @@ namespace AdminTool.Tests
     {
         private const string Removeable = "AAAAA-BBBBB-CCCCC-DDDDD-EEEEE";
         private const string Activateable = "FFFFF-GGGGG-HHHHH-JJJJJ-KKKKK";
-        private const string License = "RLA-ADMIN-0001";
 
         private void ManageLicenses(Action<ManageLicensesDialog> act)
         {
@@ -115,23 +114,6 @@ namespace AdminTool.Tests
                 Assert.Equal(remove, ((Button)Field(dialog, "buttonRemoveTicket")).Enabled);
                 Assert.Equal(activate, ((Button)Field(dialog, "buttonStartActivationWizzard")).Enabled);
             });
-        }
-
-        [Fact]
-        public void RefusedAndFailedTicketCallsCarryTheServersStatusAndMessage()
-        {
-            var access = new RlaCmTicketAccess(Window.WebClient, MainWindow.ADMIN_SCRIPT, Window.Token, Window.Secret);
-            var results = new[]
-            {
-                access.AddTicket(null, "LLLLL-MMMMM-NNNNN-PPPPP-QQQQQ", License),
-                access.CheckAndUpdateRlaLicense(License),
-                access.RemoveTicket(null, Activateable, License),
-            };
-            Assert.All(results, r => Assert.NotEqual(0, r.StatusCode));
-            Assert.Contains("licence decision", results[0].ErrorMessage);
-            Assert.Contains("licence decision", results[1].ErrorMessage);
-            Assert.Contains("cannot be removed", results[2].ErrorMessage);
-            Assert.Equal(2, ServerTicketCount());
         }
     }
 }

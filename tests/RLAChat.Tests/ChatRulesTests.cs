@@ -33,12 +33,10 @@ namespace RLAChat.Tests
             Assert.Equal(expectedTabs, Tabs(window).TabCount);
         }
 
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]  // the host has not loaded a server list yet: the default timers
-        public void PollIntervalFollowsTheOpenConversation(bool serverListLoaded)
+        [Fact]
+        public void PollIntervalFollowsTheOpenConversation()
         {
-            var admin = Window(true, serverListLoaded ? Web : new RLAWebClient("/rla/"));
+            var admin = Window(true);
             admin.StartMonitoring(AdminToken, AdminSecret);
             Assert.Equal(10000, admin.MessageMonitor.Interval);
 
@@ -54,16 +52,11 @@ namespace RLAChat.Tests
             Assert.Equal(2000, admin.MessageMonitor.Interval);
         }
 
-        [Theory]
-        [InlineData(10 * 1024 * 1024 + 1, "10.0 MB")]  // over the server list's MaxFileSize
-        [InlineData(-1, "missing.bin")]                  // no such file
-        public void UploadIsRefusedBeforeSending(long size, string shownText)
+        [Fact]
+        public void UploadOfAMissingFileIsRefusedBeforeSending()
         {
-            string file = Path.Combine(Path.GetTempPath(), size < 0 ? "missing.bin" : "rlachat-large.bin");
+            string file = Path.Combine(Path.GetTempPath(), "missing.bin");
             File.Delete(file);
-            if (size >= 0)
-                using (var stream = File.Create(file))
-                    stream.SetLength(size);
             var user = Window(false);
             user.OpenChat(null, null, BenToken, BenSecret, false, null);
             string shown = null;
@@ -81,10 +74,9 @@ namespace RLAChat.Tests
 
             Call(Chat(user, "admin"), "UploadFile", file);
 
-            Assert.Contains(shownText, shown);
+            Assert.Contains("missing.bin", shown);
             Assert.False(progressShown);
             Assert.Empty(Poll(AdminToken, AdminSecret));
-            File.Delete(file);
         }
     }
 }

@@ -91,10 +91,10 @@ namespace RLAChat.Tests
             get { return typeof(ChatWindow).Assembly.GetType("RLAChat.Globals").GetField("Settings").GetValue(null); }
         }
 
-        protected ChatWindow Window(bool isAdmin, RLAWebClient web = null)
+        protected ChatWindow Window(bool isAdmin)
         {
-            var window = isAdmin ? new ChatWindow(null, null, web ?? Web, null, "Admin Anna", true)
-                                 : new ChatWindow(null, null, web ?? Web, BenGuid, "Ben Becker", false);
+            var window = isAdmin ? new ChatWindow(null, null, Web, null, "Admin Anna", true)
+                                 : new ChatWindow(null, null, Web, BenGuid, "Ben Becker", false);
             fForms.Add(window);
             return window;
         }

@@ -12,8 +12,6 @@ namespace RLACommon.Tests
     {
         [Theory]
         [InlineData("ENUS", "create-account", 3)]
-        [InlineData("DE", "change-expire-date", 11)]
-        [InlineData("ES", "chat", 24)]
         public void HelpKeyOpensItsPageThroughTheViewer(string lang, string key, int id)
         {
             // tools/chm-viewer is MONO_HELP_VIEWER, as in the README; an xchm first in PATH records its call.

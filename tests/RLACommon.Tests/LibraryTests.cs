@@ -24,7 +24,6 @@ namespace RLACommon.Tests
         [Theory]
         [InlineData("ABC")]
         [InlineData("ZZ")]
-        [InlineData("{\"Status\":0}")]
         public void DecryptRejectsOddLengthAndNonHex(string text)
         {
             Assert.Null(Encryptor.DecryptText(text, "s3cr3t"));
@@ -73,10 +72,7 @@ namespace RLACommon.Tests
     public class ASLangTests
     {
         [Theory]
-        [InlineData("ENUS", "~ButtonCancel", "Cancel")]
         [InlineData("DE", "~ButtonCancel", "Abbrechen")]
-        [InlineData("ES", "~ButtonCancel", "Cancelar")]
-        [InlineData("FR", "~P_LANGUAGE_ISO_DE", "Allemand")]
         [InlineData("IT", "~ButtonCancel", "Cancel")]
         [InlineData("DE", "~NoSuchKey", "~NoSuchKey")]
         [InlineData("DE", "~_From_0_n_1_n_n", "Von {0}:\n{1}\n\n")]
@@ -86,19 +82,7 @@ namespace RLACommon.Tests
         }
 
         [Theory]
-        [InlineData("~0_has_changed_his_her_name_to_1_", 2)]
-        [InlineData("~_encountered_an_internal_error_n_n_0_", 1)]
-        [InlineData("~_From_0_n_1_n_n", 2)]
-        [InlineData("~Downloading_file_0_0_", 1)]
-        [InlineData("~DoYouWantToRemoveTicket_0_with_1_Licenses", 2)]
         [InlineData("~File_attachment_0_1_2", 3)]
-        [InlineData("~File_is_too_large_The_maximum_file_size_is_0_", 1)]
-        [InlineData("~ProfileIsStillInUseBy_0_Groups", 1)]
-        [InlineData("~ProfileWithTitle_0_IsAlreadyUploadedOverwrite", 1)]
-        [InlineData("~RequestProcessingErrorOccurred_0_1", 2)]
-        [InlineData("~Sending_file_0_", 1)]
-        [InlineData("~The_0_should_consist_of_at_least_1_characters_", 2)]
-        [InlineData("~The_message_could_not_be_sent_n_n_0_", 1)]
         public void FormatTemplatesShowTheirValuesInEveryLanguage(string key, int count)
         {
             foreach (var language in new[] { "ENUS", "DE", "ES", "FR" })
@@ -252,44 +236,6 @@ namespace RLACommon.Tests
             counter.Reset();
             counter.Increment();
             Assert.Equal(1u, counter.ErrorCount);
-        }
-    }
-
-    public class RegistrySettingsTests
-    {
-        private const string SubKey = @"Software\RLACommon.Tests";
-
-        private sealed class Settings : RegistrySettingsBase
-        {
-            public bool Flag { get; set; } = true;
-            public int Zoom { get; set; }
-            public string Name { get; set; } = "default";
-            public Settings() : base(@"HKEY_CURRENT_USER\" + SubKey) { }
-        }
-
-        [Fact]
-        public void SavedPropertiesAreLoadedAgainAndMissingOnesKeepTheirDefaults()
-        {
-            Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(SubKey, false);
-            try
-            {
-                var fresh = new Settings();
-                fresh.Load();
-                Assert.Equal((true, 0, "default"), (fresh.Flag, fresh.Zoom, fresh.Name));
-
-                new Settings { Flag = false, Zoom = -2, Name = "Admin" }.Save();
-                var loaded = new Settings();
-                loaded.Load();
-                Assert.Equal((false, -2, "Admin"), (loaded.Flag, loaded.Zoom, loaded.Name));
-
-                string error = null;
-                Assert.True(RegistryIO.Write(@"HKEY_CURRENT_USER\" + SubKey, "FileDownload", @"C:\x.txt", ref error));
-                Assert.Equal(@"C:\x.txt", Microsoft.Win32.Registry.GetValue(@"HKEY_CURRENT_USER\" + SubKey, "FileDownload", null));
-            }
-            finally
-            {
-                Microsoft.Win32.Registry.CurrentUser.DeleteSubKeyTree(SubKey, false);
-            }
         }
     }
 

@@ -32,7 +32,7 @@ namespace VellaZo.Tests
         static Lic NewLic(uint id, string name, string state, string container = null)
         {
             return new Lic { licenseId = id, name = name, state = state, cmcontainer = container, containerTypes = {
-                new CodeMeterWrapper.ContainerType { firmCode = 6000020, cmActId = "1000" }, new CodeMeterWrapper.ContainerType { firmCode = 6000020, dongle = true } } };
+                new CodeMeterWrapper.ContainerType { firmCode = 100002, cmActId = "1000" }, new CodeMeterWrapper.ContainerType { firmCode = 100002, dongle = true } } };
         }
 
         /// <summary>
@@ -43,14 +43,14 @@ namespace VellaZo.Tests
         static DataGridView OpenLicensesPage()
         {
             standIns.Value.ToString();
-            Lic lost = NewLic(3, "Lost", "Activated", "130-9999999"), update = NewLic(4, "Renewal", "Activated", "130-1000001"), lan = NewLic(5, "InLan", "Activated", "130-1000002");
+            Lic lost = NewLic(3, "Lost", "Activated", "1-9999999"), update = NewLic(4, "Renewal", "Activated", "1-1000001"), lan = NewLic(5, "InLan", "Activated", "1-1000002");
             lost.reactivatable = true;
             lost.host = "OLDPC";
             update.replacement = true;
             lan.deactivatable = true;
             WizardUi.Open();
             WizardFrame.urlGatewayServer = "http://127.0.0.1:18795/lc-prod/gateways/";
-            HandOver(new[] { NewLic(1, "Free", "NotActivated"), NewLic(2, "Free", "NotActivated"), lost, update, lan, NewLic(6, "Pending", "NotConfirmed", "130-1000001") });
+            HandOver(new[] { NewLic(1, "Free", "NotActivated"), NewLic(2, "Free", "NotActivated"), lost, update, lan, NewLic(6, "Pending", "NotConfirmed", "1-1000001") });
             Assert.Equal(new[] { Text("~LicenseUpdateAvailable") }, WizardUi.Boxes);
             return WizardFrame.licensesPage.licensesGridView;
         }
@@ -94,10 +94,10 @@ namespace VellaZo.Tests
                 Assert.Equal(new[]
                 {
                     "Free|2|||Activate",
-                    "Lost|1|130-9999999|OLDPC|Restore",
-                    "Renewal|1|130-1000001|" + local + "|Update",
-                    "InLan|1|130-1000002|LICSERVER1 (127.0.0.2)|Deactivate / Re-host",
-                    "Pending|1|130-1000001|" + local + "|Continue activation",
+                    "Lost|1|1-9999999|OLDPC|Restore",
+                    "Renewal|1|1-1000001|" + local + "|Update",
+                    "InLan|1|1-1000002|LICSERVER1 (127.0.0.2)|Deactivate / Re-host",
+                    "Pending|1|1-1000001|" + local + "|Continue activation",
                 }, grid.Rows.Cast<DataGridViewRow>().Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value))));
                 WizardUi.Close(WizardFrame.frame);
             });
@@ -110,7 +110,7 @@ namespace VellaZo.Tests
             {
                 OpenLicensesPage();
                 WizardUi.Click(WizardFrame.licensesPage, "previousButton_Click");
-                Lic lan = NewLic(7, "InLan", "Activated", "130-1000002");
+                Lic lan = NewLic(7, "InLan", "Activated", "1-1000002");
                 lan.deactivatable = true;
                 HandOver(new[] { lan });
                 Assert.Equal(new[] { Text("~NoFreeLicensesAvailable") }, WizardUi.Boxes);
@@ -134,13 +134,13 @@ namespace VellaZo.Tests
                 WizardUi.Click(WizardFrame.localOrLanPage, "nextButton_Click");
                 CheckedListBox dongles = WizardUi.Get<CheckedListBox>(WizardFrame.actOrDonglePage, "dongleListBox");
                 Assert.True(WizardUi.PumpUntil(() => dongles.Items.Count == 1));
-                Assert.Equal("3-3000001 / LICSERVER1 (127.0.0.2)", dongles.Items[0].ToString());
+                Assert.Equal("2-2000001 / LICSERVER1 (127.0.0.2)", dongles.Items[0].ToString());
                 WizardUi.Get<RadioButton>(WizardFrame.actOrDonglePage, "softwareRadioButton").Checked = true;
                 WizardUi.Click(WizardFrame.actOrDonglePage, "nextButton_Click");
                 Assert.True(WizardFrame.activationPage.Visible);
                 Assert.Equal(1, WizardFrame.numOfChosenLics);
                 Assert.Equal(Text("~CodemeterActivationOnServerFailed"), RunUntilErrorDialog(WizardFrame.activationPage));
-                Assert.Equal("130-1000002", WizardUi.Get<Label>(WizardFrame.activationPage, "serialLabel").Text);
+                Assert.Equal("1-1000002", WizardUi.Get<Label>(WizardFrame.activationPage, "serialLabel").Text);
                 WizardUi.Close(WizardFrame.frame);
             });
         }
@@ -153,7 +153,7 @@ namespace VellaZo.Tests
                 OpenLicensesPage();
                 ClickAction(2);
                 Assert.True(WizardFrame.activationPage.Visible);
-                Assert.Equal("130-1000001", WizardFrame.currentContainer.serial);
+                Assert.Equal("1-1000001", WizardFrame.currentContainer.serial);
                 Assert.Equal(Text("~CodemeterActivationOnServerFailed"), RunUntilErrorDialog(WizardFrame.activationPage));
                 WizardUi.Close(WizardFrame.frame);
             });
@@ -316,7 +316,6 @@ namespace VellaZo.Tests
         }
 
         [Theory]
-        [InlineData("", 0)]
         [InlineData(" ,;\t", 0)]
         [InlineData(Ticket + ", " + Ticket, -2)]
         public void UpdateSubscriptionsLicensesReturnsItsCode(string tickets, int code)

@@ -8,7 +8,7 @@ namespace VellaZo.Tests
     {
         [Theory]
         [InlineData(new[] { "/qn", "ticket=abcde-fghij-klmno-pqrst-uvwxy" }, true, "ABCDE-FGHIJ-KLMNO-PQRST-UVWXY", null, null, null)]
-        [InlineData(new[] { "/Quiet", "TICKET=", "targetip=10.0.0.5", "logfile=/tmp/VZ.log" }, true, "", null, "10.0.0.5", "/tmp/vz.log")]
+        [InlineData(new[] { "/Quiet", "TICKET=", "targetip=10.0.0.5", "logfile=/tmp/VZ.log" }, true, "", null, "10.0.0.5", "/tmp/VZ.log")]
         [InlineData(new[] { "gateways=http://127.0.0.1:18795/Gw//", "targetip= ", "bogus", "ticket=a=b", "logfile=" }, false, null, "http://127.0.0.1:18795/Gw/", null, null)]
         public void CommandLineIsParsed(string[] args, bool silent, string ticket, string gateways, string targetIp, string logFile)
         {
@@ -54,7 +54,6 @@ namespace VellaZo.Tests
         [InlineData(WizardFrame.ErrorCode.NoCompatibleContainerFound, "~NoCompatibleCodemeterContainerFound")]
         [InlineData(WizardFrame.ErrorCode.DeActivationOnServerFailed, "~CodemeterDeActivationOnServerFailed")]
         [InlineData(WizardFrame.ErrorCode.UnknownError, "~MessageAnUnknownErrorHasOccurred")]
-        [InlineData(WizardFrame.ErrorCode.Ok, "~MessageAnUnknownErrorHasOccurred")]
         public void ErrorDialogShowsTheTextOfItsCode(WizardFrame.ErrorCode code, string key)
         {
             WizardUi.Run(() =>

@@ -57,7 +57,7 @@ namespace CodeMeterApi_AS
             return result;
         }
 
-        public static string GetErrorMessage(ErrorCodes code)
+        private static string GetErrorMessage(ErrorCodes code)
         {
             switch (code)
             {

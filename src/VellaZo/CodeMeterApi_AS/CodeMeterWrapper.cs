@@ -36,7 +36,7 @@ namespace CodeMeterApi_AS
         /// <summary>
         /// Data file of the CodeMeter runtime, relative to the program's folder.
         /// </summary>
-        public static string runtimeDataFile = ConfigurationManager.AppSettings["CodeMeterRuntimeData"] ?? "runtime.json";
+        private static readonly string runtimeDataFile = ConfigurationManager.AppSettings["CodeMeterRuntimeData"] ?? "runtime.json";
 
         /// <summary>
         /// Error of the last runtime call that failed.
@@ -137,7 +137,7 @@ namespace CodeMeterApi_AS
         public static int IsCmActContainer(string host, string serial, uint firmCode, out string name)
         {
             CmContainer container = RuntimeCall(r => r.GetHost(host).Containers.FirstOrDefault(c => c.Serial == serial && c.FirmItems.Any(f => f.FirmCode == firmCode)), null);
-            name = container == null ? null : container.Serial + (container.CmAct ? " (CmActLicense)" : " (CmDongle)");
+            name = container?.Serial;
             return container == null ? -1 : container.CmAct ? 1 : 0;
         }
 

@@ -10,7 +10,7 @@ namespace CodeMeterApi_AS
     /// </summary>
     public static class GatewayCall
     {
-        public static string attributeServerUrl = ConfigurationManager.AppSettings["AttributeServerUrl"];
+        private static string attributeServerUrl = ConfigurationManager.AppSettings["AttributeServerUrl"];
 
         /// <summary>
         /// Returns 0 with the value, or a negative code: -1 no server or no answer, -2 the server

@@ -26,7 +26,6 @@ namespace CodeMeterApi_AS
         {
             body = null;
             NetworkCredential credentials = proxyCredentials;
-            bool askedForCredentials = false;
             while (true)
             {
                 HttpWebRequest request;
@@ -75,11 +74,10 @@ namespace CodeMeterApi_AS
                 {
                     if (response.StatusCode == HttpStatusCode.ProxyAuthenticationRequired)
                     {
-                        if (askedForCredentials && credentials == null || !AskForProxyCredentials(out credentials))
+                        if (!AskForProxyCredentials(out credentials))
                         {
                             return ProxyRefused;
                         }
-                        askedForCredentials = true;
                         continue;
                     }
                     using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))

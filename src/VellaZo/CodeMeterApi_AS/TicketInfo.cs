@@ -9,7 +9,7 @@ namespace CodeMeterApi_AS
         /// <summary>
         /// Firm code of the old EvviVan dongles, tried after the other dongle container types.
         /// </summary>
-        public const uint OldEvviVanDongleFirmCode = 6000010;
+        public const uint OldEvviVanDongleFirmCode = 100001;
 
         /// <summary>
         /// A kind of container a licence can live in.
