@@ -8,8 +8,9 @@ namespace ChatUser
 {
 	/// <summary>
 	/// The caller's part of the user side of the chat (isAdmin false): a user's program that gets
-	/// the server list, starts polling and opens the chat with the admin. The session is the
-	/// stand-in's seeded chat session of Ben Becker (stubs/RlaServer/data.json).
+	/// the server list, starts polling, opens the chat with the admin and shows the admin's notices
+	/// and online state. The session is the stand-in's seeded chat session of Ben Becker
+	/// (stubs/RlaServer/data.json).
 	/// </summary>
 	static class Program
 	{
@@ -40,6 +41,17 @@ namespace ChatUser
 			mainWindow.Shown += delegate
 			{
 				chatWindow = new ChatWindow(mainWindow, mainWindow.Icon, webClient, USER_GUID, USER_NAME, false);
+				// The admin's notices go into the notice history, his online state into the chat window's title.
+				var notices = new MessageHistoryDisplay { Icon = mainWindow.Icon };
+				string title = chatWindow.Text;
+				chatWindow.MessageMonitor.AdminMessagesArrived += (s, e) =>
+				{
+					foreach (TextMessage message in e.Messages)
+						notices.AddMessage(message.SenderName, message.Text);
+					notices.Show(mainWindow);
+				};
+				chatWindow.MessageMonitor.AdminStatusChanged += (s, e) =>
+					chatWindow.Text = title + " - " + ASLang.Translate("~ChatTitleAdmin") + ": " + ASLang.Translate(e.IsOnline ? "~Online" : "~Offline");
 				chatWindow.StartMonitoring(TOKEN, SECRET);
 				chatWindow.OpenChat(null, null, TOKEN, SECRET, true, null);
 			};

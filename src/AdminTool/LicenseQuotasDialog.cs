@@ -223,7 +223,8 @@ namespace AdminTool
             this.AcceptButton = this.okButton;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.AutoSize = true;
+            // Mono shrinks a GrowAndShrink form below its bottom-right anchored buttons; there it keeps the designed size.
+            this.AutoSize = Type.GetType("Mono.Runtime") == null;
             this.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.CancelButton = this.cancelButton;
             this.ClientSize = new System.Drawing.Size(260, 136);

@@ -336,6 +336,9 @@ namespace AdminTool
             fAllUsersTimer.Stop();
             fActiveUsersTimer.Stop();
             fChatWindow.StopMonitoring();
+            fChatWindow.MessageMonitor.AdminOnline = false;
+            fAdminStatusLabel.Text = null;
+            fAdminStatusLabel.Tag = null;
             fLicense = null;
             Groups.Clear();
             fUsers = new UserList();
@@ -822,7 +825,9 @@ namespace AdminTool
 
         private void fAdminStatusChanged(object sender, AdminStatusEventArgs e)
         {
-            fAdminStatusLabel.Text = ASLang.Translate(e.IsOnline ? "~AdminOnline" : "~AdminOffline");
+            // The key in the Tag lets ApplySettings translate the notice again.
+            fAdminStatusLabel.Tag = e.IsOnline ? "~AdminOnline" : "~AdminOffline";
+            ASLang.Translate(fAdminStatusLabel);
         }
 
         #endregion
@@ -839,7 +844,7 @@ namespace AdminTool
                 var group = entry.Value.Data;
                 var members = fUsers.Where(u => string.Equals(u.Group, entry.Key, StringComparison.InvariantCultureIgnoreCase)).ToList();
                 string profile = group.ProfileId == null ? "" : fProdId.Profiles.FirstOrDefault(p => p.ProfileId == group.ProfileId)?.Title ?? group.ProfileId;
-                string expiration = group.ExpirationTime > 0 ? DateTimeOffset.FromUnixTimeSeconds(group.ExpirationTime).LocalDateTime.ToShortDateString() : "";
+                string expiration = group.ExpirationTime > 0 ? DateTimeOffset.FromUnixTimeSeconds(group.ExpirationTime).UtcDateTime.ToShortDateString() : "";
                 var item = new ListViewItem(new[]
                 {
                     entry.Key, members.Count.ToString(), members.Count(u => u.OnlineTime >= 0).ToString(),

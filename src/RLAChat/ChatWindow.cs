@@ -231,9 +231,12 @@ namespace RLAChat
 			foreach (TabPage page in tabControl.TabPages)
 			{
 				ChatControl chatControl = (ChatControl)page.Tag;
-				if (fChatWindows.ContainsKey(chatControl))
+				SplitChatWindow splitWin;
+				if (fChatWindows.TryGetValue(chatControl, out splitWin))
 				{
-					fChatWindows[chatControl].Close();
+					splitWin.Close();
+					// Mono ignores Close() while a modal dialog (Preferences) runs; Dispose removes the window there too.
+					splitWin.Dispose();
 					fChatWindows.Remove(chatControl);
 				}
 				// A control hosted in a split window has been moved out of its tab page, so it is

@@ -60,6 +60,11 @@ namespace RLACommon
 						if (helpESDict != null && helpESDict.ContainsKey(id_str))
 							id = helpESDict[id_str];
 						break;
+					case "FR":
+						var helpFRDict = EvviVan.HelpMappingFR.Init();
+						if (helpFRDict != null && helpFRDict.ContainsKey(id_str))
+							id = helpFRDict[id_str];
+						break;
 					default:
 						var helpENUSDict = EvviVan.HelpMappingENUS.Init();
 						if (helpENUSDict != null && helpENUSDict.ContainsKey(id_str))

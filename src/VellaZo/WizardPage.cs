@@ -135,14 +135,19 @@ namespace VellaZo
 
         /// <summary>
         /// Leaves this page in the current direction of navigation, for pages with nothing to ask.
+        /// It is called from the page's VisibleChanged, so the switch runs after that event: under
+        /// Mono a page hidden inside its own VisibleChanged stays on screen.
         /// </summary>
         protected void skipPage()
         {
             WizardPage target = WizardFrame.isNavigationDirNext ? nextPage : previousPage;
             if (target != null)
             {
-                target.Show();
-                this.Hide();
+                this.BeginInvoke((MethodInvoker)delegate
+                {
+                    target.Show();
+                    this.Hide();
+                });
             }
         }
     }

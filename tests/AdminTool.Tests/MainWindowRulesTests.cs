@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -110,6 +111,29 @@ namespace AdminTool.Tests
             var reply = Window.AddGroup("Class-A", "pw", out error);
             Assert.NotEqual(0, reply.Status);
             Assert.Equal("The group Class-A exists already.", error);
+        }
+
+        /// <summary>
+        /// The seeded expiry of Workshop is the end of 2029-12-31 in UTC, as ExpirationDialog stores
+        /// a chosen day; the group list shows that day also east of UTC.
+        /// </summary>
+        [Fact]
+        public void GroupListShowsTheStoredExpiryDayInAnyZone()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Europe/Berlin");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                LogIn();
+                var groupList = (ListView)Field(Window, "fGroupList");
+                Assert.Equal(new DateTime(2029, 12, 31).ToShortDateString(), groupList.Items["Workshop"].SubItems[4].Text);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
         }
 
         [Theory]

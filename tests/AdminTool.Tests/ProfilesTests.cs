@@ -19,7 +19,7 @@ namespace AdminTool.Tests
 
         public ProfilesTests()
         {
-            // ProfileHelper finds the user profiles in the folder that FluidSIM's TemplateSettings.xml
+            // ProfileHelper finds the user profiles in the folder that the simulation program's TemplateSettings.xml
             // in ApplicationData names (XDG_CONFIG_HOME under Mono).
             Directory.CreateDirectory(Path.Combine(fDir, "FluidSIM"));
             Directory.CreateDirectory(Path.Combine(fDir, "profiles"));
@@ -57,7 +57,7 @@ namespace AdminTool.Tests
         private void WriteProfile(string fileName, string title)
         {
             File.WriteAllText(Path.Combine(fDir, "profiles", fileName),
-                "<evvivan-profile creator=\"FluidSIM\"><section type=\"properties\" title=\"" + title + "\" /></evvivan-profile>");
+                "<evvivan-profile creator=\"Simulation\"><section type=\"properties\" title=\"" + title + "\" /></evvivan-profile>");
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ namespace RLACommon.Tests
     {
         [Theory]
         [InlineData("ENUS", "create-account", 3)]
+        [InlineData("FR", "create-account", 3)]
         public void HelpKeyOpensItsPageThroughTheViewer(string lang, string key, int id)
         {
             // tools/chm-viewer is MONO_HELP_VIEWER, as in the README; an xchm first in PATH records its call.

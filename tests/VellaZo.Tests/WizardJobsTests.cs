@@ -146,6 +146,24 @@ namespace VellaZo.Tests
         }
 
         [Fact]
+        public void NextAndBackPassOverTheCountPageOfASingleLicense()
+        {
+            standIns.Value.ToString();
+            WizardUi.Run(() =>
+            {
+                WizardUi.Open();
+                WizardFrame.urlGatewayServer = "http://127.0.0.1:18795/lc-prod/gateways/";
+                HandOver(new[] { NewLic(1, "Single", "NotActivated") });
+                ClickAction(0);
+                Assert.True(WizardUi.PumpUntil(() => WizardFrame.localOrLanPage.Visible && !WizardUi.OnScreen(WizardFrame.numOfLicsToActivatePage)));
+                Assert.Equal(1, WizardFrame.numOfChosenLics);
+                WizardUi.Click(WizardFrame.localOrLanPage, "previousButton_Click");
+                Assert.True(WizardUi.PumpUntil(() => WizardFrame.licensesPage.Visible && !WizardUi.OnScreen(WizardFrame.numOfLicsToActivatePage)));
+                WizardUi.Close(WizardFrame.frame);
+            });
+        }
+
+        [Fact]
         public void UpdateOfAReplacementLicenseEndsInTheGatewayRefusal()
         {
             WizardUi.Run(() =>
@@ -168,7 +186,7 @@ namespace VellaZo.Tests
                 ClickAction(3);
                 Assert.True(WizardFrame.borrowOrDeactivatePage.Visible);
                 WizardUi.Click(WizardFrame.borrowOrDeactivatePage, "nextButton_Click");
-                Assert.True(WizardFrame.deActivationPage.Visible);
+                Assert.True(WizardUi.PumpUntil(() => WizardFrame.deActivationPage.Visible));
                 Assert.Equal("127.0.0.2", WizardFrame.currentServer.ipAddress);
                 Assert.Equal(Text("~CodemeterDeActivationOnServerFailed"), RunUntilErrorDialog(WizardFrame.deActivationPage));
                 WizardUi.Close(WizardFrame.frame);

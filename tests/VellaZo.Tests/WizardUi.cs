@@ -152,6 +152,16 @@ namespace VellaZo.Tests
             return (T)typeof(WizardFrame).GetField(field).GetValue(null);
         }
 
+        /// <summary>
+        /// Whether the page's X window is mapped, i.e. on screen; under Mono this can stay true after
+        /// Visible has turned false.
+        /// </summary>
+        public static bool OnScreen(Control page)
+        {
+            Type hwnd = typeof(Control).Assembly.GetType("System.Windows.Forms.Hwnd");
+            return (bool)hwnd.GetProperty("Mapped").GetValue(hwnd.GetMethod("ObjectFromHandle").Invoke(null, new object[] { page.Handle }));
+        }
+
         public static void Click(WizardPage page, string handler)
         {
             Call(page, handler, page, EventArgs.Empty);
