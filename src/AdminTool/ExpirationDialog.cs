@@ -10,7 +10,7 @@ namespace AdminTool
     /// </summary>
     internal sealed class ExpirationDialog : Form
     {
-        private readonly DateTimePicker fDatePicker = new DateTimePicker { ShowCheckBox = true, Width = 260 };
+        private readonly DateTimePicker fDatePicker = new DateTimePicker { ShowCheckBox = true, Width = 280 };
         private readonly CheckBox fRunningCheckBox = new CheckBox { Text = "~ExpirationPeriodRunning", AutoSize = true };
 
         /// <summary>
