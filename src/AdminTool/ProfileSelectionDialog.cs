@@ -6,8 +6,9 @@ using RLACommon;
 namespace AdminTool
 {
     /// <summary>
-    /// Lets the admin pick the profile to upload: one of the standard and user profiles of the simulation program
-    /// found on this computer, or any other profile file. FileName holds the chosen path after OK.
+    /// Lets the admin pick the profile to upload: one of the simulation program's standard and user
+    /// profiles found on this computer, or any other profile file. FileName holds the chosen path
+    /// after OK.
     /// </summary>
     public class ProfileSelectionDialog : Form
     {

@@ -19,8 +19,8 @@ namespace AdminTool.Tests
 
         public ProfilesTests()
         {
-            // ProfileHelper finds the user profiles in the folder that the simulation program's TemplateSettings.xml
-            // in ApplicationData names (XDG_CONFIG_HOME under Mono).
+            // ProfileHelper finds the user profiles in the folder that the simulation program's
+            // TemplateSettings.xml in ApplicationData names (XDG_CONFIG_HOME under Mono).
             Directory.CreateDirectory(Path.Combine(fDir, "FluidSIM"));
             Directory.CreateDirectory(Path.Combine(fDir, "profiles"));
             File.WriteAllText(Path.Combine(fDir, "FluidSIM", "TemplateSettings.xml"),
