@@ -122,13 +122,13 @@ namespace CodeMeter
         }
 
         /// <summary>
-        /// Environment.TickCount wraps to negative after about 24.9 days of uptime; the cast
-        /// through Int64 sign-extends it, so -1 becomes 18446744073709551615 and fails the limit.
+        /// Environment.TickCount wraps to negative after about 24.9 days of uptime; masking off
+        /// the sign bit keeps it from 0 to Int32.MaxValue instead of sign-extending it.
         /// </summary>
         private Boolean IsWithinTickLimit()
         {
             UInt64 limit = Api.profiling.MaxTickCount;
-            return (UInt64)(Int64)Environment.TickCount <= limit;
+            return (UInt64)(Environment.TickCount & Int32.MaxValue) <= limit;
         }
 
         private enum ProbeResult
