@@ -843,8 +843,7 @@ namespace RLACommon
                         File.Delete(tempFile);
                     }
 
-                    if (ex is AggregateException aex &&
-                        aex.InnerException is WebException wex &&
+                    if ((ex is AggregateException aex ? aex.InnerException : ex) is WebException wex &&
                         wex.Status == WebExceptionStatus.RequestCanceled)
                     {
                         error = wex.Message;
@@ -879,13 +878,14 @@ namespace RLACommon
 
         public void CheckDownloadStatus(Object stateInfo)
         {
+            var downloadWebClient = _downloadWebClient;
             if (null == FileDownloadProgressChanged &&
                 null == FileDownloadCompleted &&
-                _downloadWebClient != null)
+                downloadWebClient != null)
             {
-                if (DateTime.Now.Subtract(_lastDownloadProgressChanged).TotalMilliseconds > _downloadWebClient.Timeout)
+                if (DateTime.Now.Subtract(_lastDownloadProgressChanged).TotalMilliseconds > downloadWebClient.Timeout)
                 {
-                    _downloadWebClient.CancelAsync();
+                    downloadWebClient.CancelAsync();
                 }
             }
         }
@@ -914,10 +914,7 @@ namespace RLACommon
                 return;
             }
             
-            if (_downloadWebClient != null)
-            {
-                _downloadWebClient.CancelAsync();
-            }
+            _downloadWebClient?.CancelAsync();
         }
 
         public FileUploadCompletedEventArgs UploadFile(string url,

@@ -41,8 +41,15 @@ namespace RLACommon.Tests
                 var bytes = Encoding.UTF8.GetBytes(body ?? "");
                 ctx.Response.StatusCode = status;
                 ctx.Response.ContentType = "text/plain";
-                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                ctx.Response.Close();
+                try
+                {
+                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    ctx.Response.Close();
+                }
+                catch (IOException)
+                {
+                    // A client that cancels a transfer drops the connection.
+                }
             }
         }
 
@@ -155,6 +162,21 @@ namespace RLACommon.Tests
                 Assert.Equal("file body {\"File\":7}", File.ReadAllText(path));
             }
             File.Delete(path);
+        }
+
+        [Fact]
+        public void CancelledDownloadIsNotRetried()
+        {
+            fServer.Routes["/rla/getfile.pl"] = r => (200, new string('x', 4000000));
+            string path = Path.Combine(Path.GetTempPath(), "rlacommon-cancelled.txt");
+            using (var client = CreateClient("\"" + TestHttpServer.Url + "\""))
+            {
+                client.FileDownloadProgressChanged += (s, e) => client.CancelDownload();
+                string error = null;
+                client.DownloadFile(new { File = 7 }, "getfile.pl", "tok", Secret, false, path, ref error);
+                Assert.Equal(1, CountHits("/rla/getfile.pl"));
+                Assert.False(File.Exists(path));
+            }
         }
 
         private int CountHits(string path)
