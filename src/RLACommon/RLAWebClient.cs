@@ -688,6 +688,10 @@ namespace RLACommon
                 lock (fUploadLock)
                 {
                     var ev = UploadFile(url, queryString, fileToUpload);
+                    if (ev != null && ev.Error is WebException)
+                    {
+                        throw ev.Error;
+                    }
                     if (ev != null && ev.Result != null && !ev.Cancelled)
                     {
                         try
@@ -1035,8 +1039,12 @@ namespace RLACommon
                 }
                 catch (Exception ex)
                 {
-                    eventArgs = new FileUploadCompletedEventArgs(false, null, null, ex);
-                    OnFileUploadCompleted(this, eventArgs);
+                    // A cancelled upload has completed already; closing its short request stream throws.
+                    if (eventArgs == null || !eventArgs.Cancelled)
+                    {
+                        eventArgs = new FileUploadCompletedEventArgs(false, null, null, ex);
+                        OnFileUploadCompleted(this, eventArgs);
+                    }
                 }
 
                 return eventArgs;

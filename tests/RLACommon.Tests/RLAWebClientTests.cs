@@ -131,6 +131,40 @@ namespace RLACommon.Tests
             }
         }
 
+        [Fact]
+        public void FailingUploadIsRetriedThenTheNextServerAnswers()
+        {
+            fServer.Routes["/down/rla/admin.pl"] = r => (500, "down");
+            fServer.Routes["/rla/admin.pl"] = r => (200, Encryptor.EncryptText("{\"Status\":0}", Secret));
+            string path = Path.Combine(Path.GetTempPath(), "rlacommon-upload-retry.txt");
+            File.WriteAllText(path, "profile data");
+            using (var client = CreateClient("\"" + TestHttpServer.Url + "/down\",\"" + TestHttpServer.Url + "\""))
+            {
+                string error = null;
+                Assert.NotNull(client.QueryServer<JsonReply>(null, new { Action = "x" }, "admin.pl", "tok", Secret, path, false, ref error));
+                Assert.Equal(3, CountHits("/down/rla/admin.pl"));
+            }
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void CancelledUploadCompletesOnceAsCancelled()
+        {
+            fServer.Routes["/rla/admin.pl"] = r => (200, Encryptor.EncryptText("{\"Status\":0}", Secret));
+            string path = Path.Combine(Path.GetTempPath(), "rlacommon-upload-cancel.bin");
+            File.WriteAllBytes(path, new byte[1000000]);
+            using (var client = CreateClient("\"" + TestHttpServer.Url + "\""))
+            {
+                var cancelled = new List<bool>();
+                client.FileUploadProgressChanged += (s, e) => client.CancelUpload();
+                client.FileUploadCompleted += (s, e) => cancelled.Add(e.Cancelled);
+                string error = null;
+                Assert.Null(client.QueryServer<JsonReply>(null, new { Action = "x" }, "admin.pl", "tok", Secret, path, false, ref error));
+                Assert.Equal(new[] { true }, cancelled);
+            }
+            File.Delete(path);
+        }
+
         [Theory]
         [InlineData("none", "No license servers are available.")]
         [InlineData("chat", "There are no chat servers available.")]
