@@ -49,10 +49,13 @@ namespace RLACommon
 
         public void OnFileUploadCompleted(object sender, FileUploadCompletedEventArgs e)
         {
-            if (_fileUploadCancellationTokenSource != null)
+            lock (fUploadCancelLock)
             {
-                _fileUploadCancellationTokenSource.Dispose();
-                _fileUploadCancellationTokenSource = null;
+                if (_fileUploadCancellationTokenSource != null)
+                {
+                    _fileUploadCancellationTokenSource.Dispose();
+                    _fileUploadCancellationTokenSource = null;
+                }
             }
 
             FileUploadCompleted?.Invoke(sender, e);
@@ -111,6 +114,7 @@ namespace RLACommon
         private int retryDelayInMilliseconds = 2000;
         private readonly object fServerUseLock = new Object();
         private readonly object fUploadLock = new Object();
+        private readonly object fUploadCancelLock = new Object();
         private readonly object fDownloadLock = new Object();
         private readonly object fSrvListsLock = new Object();
         private InternalWebClient fWebCl = new InternalWebClient(16000);
@@ -590,9 +594,9 @@ namespace RLACommon
                 return;
             }
             
-            if (_fileUploadCancellationTokenSource != null)
+            lock (fUploadCancelLock)
             {
-                _fileUploadCancellationTokenSource.Cancel();
+                _fileUploadCancellationTokenSource?.Cancel();
             }
         }
 
