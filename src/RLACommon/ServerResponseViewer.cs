@@ -1,12 +1,13 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Net;
 using System.Windows.Forms;
 
 namespace RLACommon
 {
     /// <summary>
-    /// Dialog that shows a raw server reply as HTML, lets the user copy it and links to a help page
+    /// Dialog that shows a raw server reply as text, lets the user copy it and links to a help page
     /// whose language follows the UI language.
     /// </summary>
     public class ServerResponseViewer : Form
@@ -52,9 +53,9 @@ namespace RLACommon
             {
                 buttonCopyToClipboard.Enabled = true;
                 webBrowser.Visible = true;
-                // The reply content is rendered as an HTML document, so markup in it is
-                // interpreted rather than shown as text.
-                webBrowser.DocumentText = ServerResponse.Content;
+                // The reply content is shown as text in the page, so markup in it is not
+                // interpreted.
+                webBrowser.DocumentText = "<pre>" + WebUtility.HtmlEncode(ServerResponse.Content) + "</pre>";
                 if (!string.IsNullOrEmpty(ServerResponse.ContentType))
                     labelServerResponse.Text += string.Format(" ({0})", ServerResponse.ContentType);
                 // The app title is appended as a query string so the help page can tell which
