@@ -261,7 +261,8 @@ namespace RLACommon
 					if (m_TildeTextDictionary.Count > 0)
 						return;
 					var buffer = new XmlDocument();
-					buffer.Load(GetEmbeddedFileStream(xmlFileName));
+					using (var stream = GetEmbeddedFileStream(xmlFileName))
+						buffer.Load(stream);
 
 					var em = GetAttributeValue(buffer.SelectSingleNode("/evvivan/prog-strings"), m_LanguageStringsID);
 					var l_supportedLanguages = em.Split(',');

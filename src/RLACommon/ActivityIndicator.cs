@@ -117,7 +117,9 @@ namespace RLACommon
          (object o, RunWorkerCompletedEventArgs args) =>
          {
                // Any result other than OK counts as failure, so the work must set DialogResult to
-               // OK to succeed. An exception thrown by the work is not rethrown here.
+               // OK to succeed. An exception thrown by the work is traced, not rethrown here.
+               if (args.Error != null)
+                  Trace.WriteLine("Exception in ActivityIndicator work: " + args.Error.Message);
                if (DialogResult != DialogResult.OK)
                {
                   activityPictureBox.Image = SystemIcons.Error.ToBitmap();

@@ -49,10 +49,10 @@ namespace RLACommon
 			if (fSyncObj != null)
 				fSyncObj.Invoke(
 					(System.Windows.Forms.MethodInvoker)(() =>
-						MaxErrorsReached.Invoke(this, new EventArgs()))
+						MaxErrorsReached?.Invoke(this, new EventArgs()))
 				);
 			else
-				MaxErrorsReached.Invoke(this, new EventArgs());
+				MaxErrorsReached?.Invoke(this, new EventArgs());
 		}
 
 		public void Reset()

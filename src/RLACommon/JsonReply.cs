@@ -35,7 +35,7 @@ namespace RLACommon
                     string numberSeconds = message.Substring(index, 10);
                     // A token that is not 10 parseable digits is left in the text as it stands;
                     // only the first token is handled.
-                    if (int.TryParse(numberSeconds, out var unix))
+                    if (long.TryParse(numberSeconds, out var unix))
                     {
                         var dtLocal = DateTimeOffset.FromUnixTimeSeconds(unix);
                         // E.g. "#DateTimeUTC:1700000000#" becomes the full local date and short

@@ -133,6 +133,7 @@ namespace RLACommon
                     newSection.SetAttribute("file", filePath);
                     profile.AppendChild(newSection);
 
+                    Directory.CreateDirectory(Path.GetDirectoryName(profileSettingsPath));
                     xdoc.Save(profileSettingsPath);
                 }
                 else
@@ -413,13 +414,16 @@ namespace RLACommon
                         {
                             continue;
                         }
-                        // Neither key is disposed here.
-                        if (keyBase != null && subKey != null)
+                        using (keyBase)
+                        using (subKey)
                         {
-                            var value = subKey.GetValue("InstallDir");
-                            if (value != null)
+                            if (keyBase != null && subKey != null)
                             {
-                                return value.ToString();
+                                var value = subKey.GetValue("InstallDir");
+                                if (value != null)
+                                {
+                                    return value.ToString();
+                                }
                             }
                         }
                     }
