@@ -154,9 +154,10 @@ namespace VellaZo {
             rac = CodeMeterApi_AS.CodeMeterWrapper.GetRemoteContext(server, container, firmCode);
 
             if (rac == null) {
-                // A null context on this first read returns -1000 instead of -1, with no error
-                // code set. The two-argument overload treats only -1000 as "try the container type
-                // with the old firm code"; every other failure ends the deactivation.
+                // A null context on this first read returns -1000 instead of -1. The two-argument
+                // overload treats only -1000 as "try the container type with the old firm code";
+                // every other failure ends the deactivation.
+                data.errorCode = WizardFrame.ErrorCode.NoCompatibleContainerFound;
                 return -1000;
             }
 
@@ -257,11 +258,10 @@ namespace VellaZo {
                     return true;
                 }
 
-                // Any result other than 0 or -1000 means the container was read and the run failed
-                // at a later step, so the other container type is not tried.
+                // Any result other than 0 or -1000 means the container was read and a later step
+                // failed and set its error code, so the other container type is not tried.
                 if (ret != -1000) //not even try it again
                 {
-                    data.errorCode = WizardFrame.ErrorCode.NoCompatibleContainerFound;
                     return false;
                 }
             }

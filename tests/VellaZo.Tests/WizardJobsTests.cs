@@ -194,6 +194,21 @@ namespace VellaZo.Tests
         }
 
         [Fact]
+        public void DongleDeactivationReportsAContainerThatNeitherFirmCodeReads()
+        {
+            WizardUi.Run(() =>
+            {
+                WizardUi.Open();
+                Lic dongle = new Lic { licenseId = 8, name = "Dongle", state = "Activated", cmcontainer = "1-1000001", deactivatable = true, containerTypes = {
+                    new CodeMeterWrapper.ContainerType { firmCode = 100003, dongle = true }, new CodeMeterWrapper.ContainerType { firmCode = CodeMeterWrapper.OldEvviVanDongleFirmCode, dongle = true } } };
+                WizardFrame.currentLicense = new CodeMeterWrapper.TicketInfo(Ticket, new[] { dongle }).activatedLicenses[0];
+                WizardFrame.deActivationPage.Show();
+                Assert.Equal(Text("~NoCompatibleCodemeterContainerFound"), RunUntilErrorDialog(WizardFrame.deActivationPage));
+                WizardUi.Close(WizardFrame.frame);
+            });
+        }
+
+        [Fact]
         public void ContinuingAnUnconfirmedActivationEndsInTheGatewayRefusal()
         {
             WizardUi.Run(() =>
