@@ -21,6 +21,11 @@ namespace VellaZo
         bool replacementLicenseAvailable = false;
         bool licenseToReactivatedAvailable = false;
         /// <summary>
+        /// Set when the rows are refilled while waitingForServersWorker runs; the search then
+        /// starts again when it completes.
+        /// </summary>
+        bool searchServersAgain = false;
+        /// <summary>
         /// Filled by waitingForServersWorker_DoWork and read by setServersInGridView only after
         /// that worker has completed. It is static, so all LicensesPage instances share it, and
         /// each constructor replaces it with an empty table.
@@ -305,8 +310,8 @@ namespace VellaZo
             // adjust width of all columns and their headers to fit the content
             licensesGridView.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
             this.ResumeLayout(true);
-            // RunWorkerAsync throws while the worker is still busy; a search already running fills
-            // the server column when it completes.
+            // RunWorkerAsync throws while the worker is still busy; a search already running read
+            // the replaced rows, so it starts again when it completes.
             if (!waitingForServersWorker.IsBusy)
             {
                 // set components visible
@@ -315,6 +320,10 @@ namespace VellaZo
 
                 // Starts the waitingForServersWorker to databind the Server column of the licensesGridView after all CmContainers have been found.
                 waitingForServersWorker.RunWorkerAsync();
+            }
+            else
+            {
+                searchServersAgain = true;
             }
         }
 
@@ -543,6 +552,12 @@ namespace VellaZo
 
         private void waitingForServersWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (searchServersAgain)
+            {
+                searchServersAgain = false;
+                waitingForServersWorker.RunWorkerAsync();
+                return;
+            }
             // RunWorkerCompleted runs on the UI thread, so the grid is updated here and not in
             // DoWork.
             setServersInGridView();

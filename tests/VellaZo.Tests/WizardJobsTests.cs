@@ -119,6 +119,27 @@ namespace VellaZo.Tests
         }
 
         [Fact]
+        public void LicensesShownAgainDuringTheServerSearchGetTheirServers()
+        {
+            standIns.Value.ToString();
+            WizardUi.Run(() =>
+            {
+                WizardUi.Open();
+                HandOver(new[] { NewLic(1, "Free", "NotActivated") });
+                WizardFrame.licensesPage.Hide();
+                WizardFrame.licensesPage.Show();
+                // the search ends, its completion waits for the message loop
+                System.Threading.Thread.Sleep(500);
+                WizardUi.Click(WizardFrame.licensesPage, "previousButton_Click");
+                Lic lan = NewLic(7, "InLan", "Activated", "1-1000002");
+                lan.deactivatable = true;
+                HandOver(new[] { lan });
+                Assert.Equal("LICSERVER1 (127.0.0.2)", WizardFrame.licensesPage.licensesGridView.Rows[0].Cells[3].Value?.ToString());
+                WizardUi.Close(WizardFrame.frame);
+            });
+        }
+
+        [Fact]
         public void ActivationOnALanServerEndsInTheGatewayRefusal()
         {
             WizardUi.Run(() =>
