@@ -228,6 +228,10 @@ namespace VellaZo
 				// -> kann aber auf Grund der überdeckung durch das Hauptfenster im bedarfsfall ausgetauscht werden
 				CodeMeterWrapper.proxyDialogParentWindow = this;
 
+				// A query still running keeps the shared worker data.
+				if (getTicketInfoWorker.IsBusy)
+					return;
+
 				String ticket = this.combineTicketFromTextboxes();
 
 				// Inputs stay disabled until getTicketInfoWorker_RunWorkerCompleted turns them
@@ -251,6 +255,10 @@ namespace VellaZo
 		{
 			try
 			{
+				// A query still running keeps the shared worker data.
+				if (getTicketInfoWorker.IsBusy)
+					return;
+
 				// diese Seite erst einmal als parent Window für etwaige Error Boxes der Codemeter Runtime Library machen
 				// -> kann aber auf Grund der überdeckung durch das Hauptfenster im bedarfsfall ausgetauscht werden
 				CodeMeterWrapper.proxyDialogParentWindow = this;
@@ -385,7 +393,7 @@ namespace VellaZo
 
 			if (workerData.getDepotUrl)
 			{
-				openBrowserButton.Enabled = false;
+				openBrowserButton.Invoke((Action)(() => openBrowserButton.Enabled = false));
 				// A depot request counts as Ok unless the URL lookup fails.
 				workerData.returnValue = CodeMeterWrapper.ReturnType.Ok;
 				if (String.IsNullOrWhiteSpace(WizardFrame.urlLicenseCentralForTicket))
@@ -393,6 +401,7 @@ namespace VellaZo
 					if (GatewayCall.GetAttributeValueFromAS_Server(as_webdepot_var, 30000, workerData.ticket, out WizardFrame.urlLicenseCentralForTicket) < 0)
 					{
 						workerData.returnValue = CodeMeterWrapper.ReturnType.ServerError;
+						return;
 					}
 				}
 				// A QA gateway maps the depot URL to its QA variant, for example "…-prod/…"
@@ -419,8 +428,8 @@ namespace VellaZo
 				}
 			}
 			String extendedErrorMessage;
-			// A depot request also reaches this point unless the QA branch returned. Its result is
-			// ignored once a depot URL exists.
+			// A depot request whose URL lookup succeeded also reaches this point unless the QA
+			// branch returned. Its result is ignored once a depot URL exists.
 			workerData.returnValue = CodeMeterWrapper.GetTicketInfo(WizardFrame.urlGatewayServer, workerData.ticket, out workerData.ticketInfo, out extendedErrorMessage);
 		}
 
@@ -448,7 +457,7 @@ namespace VellaZo
 					String ticket = this.combineTicketFromTextboxes();
 
 					// "%ID%" in the depot URL is replaced by the joined ticket.
-					Process.Start(WizardFrame.urlLicenseCentralForTicket.Replace("%ID%", ticket));
+					try { Process.Start(WizardFrame.urlLicenseCentralForTicket.Replace("%ID%", ticket)); } catch { } // Mono throws when no URL handler (xdg-open) is installed
 					return;
 				}
 
@@ -475,7 +484,11 @@ namespace VellaZo
 					MessageBox.Show(WizardFrame.GetTranslation("~MessageAnUnknownErrorHasOccurred"), message, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 			}
-			catch { }
+			catch
+			{
+				// A worker that threw, whose result rethrows here, is reported as an unknown error.
+				MessageBox.Show(WizardFrame.GetTranslation("~MessageAnUnknownErrorHasOccurred"), WizardFrame.GetTranslation("~LicenseActivationWizard"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
 
 			this.setEnableFlagOfControls(true);
 		}

@@ -316,6 +316,22 @@ namespace VellaZo.Tests
         }
 
         [Fact]
+        public void BrowserButtonDuringTheTicketLookupLeavesTheLookupAlone()
+        {
+            standIns.Value.ToString();
+            WizardUi.Run(() =>
+            {
+                WizardFrame frame = WizardUi.Open("ticket=" + Ticket);
+                WizardUi.AnswerBoxes(DialogResult.OK);
+                WizardUi.Click(WizardFrame.welcomePage, "nextButton_Click");
+                WizardUi.Click(WizardFrame.welcomePage, "OpenBrowserButton_Click");
+                Assert.True(WizardUi.PumpUntil(() => WizardUi.Boxes.Count > 0));
+                Assert.Equal(new[] { Text("~MessageCannotAccessLicenseServer") }, WizardUi.Boxes);
+                WizardUi.Close(frame);
+            });
+        }
+
+        [Fact]
         public void WebDepotOfTheTicketIsLookedUp()
         {
             string attributeServer = standIns.Value;
