@@ -167,6 +167,12 @@ namespace RLAChat {
             JsonSendChatAttachmentQuery chatMessage = new JsonSendChatAttachmentQuery(recipients,
                 fIsAdmin ? SenderName : null, text, result, filePath, size);
 
+            // The text goes with the file, so it leaves the editor as in SendMessage.
+            float zoomFactor = chatEditor.ZoomFactor;
+            chatEditor.Clear();
+            chatEditor.ZoomFactor = 1.0f;
+            chatEditor.ZoomFactor = zoomFactor;
+
             uploader.UploadFile(chatMessage, true, filePath);
         }
 

@@ -26,8 +26,8 @@ namespace RLAChat
 		#region Internal Interface
 
 		/// <summary>
-		/// The sync control may be null, in which case handlers run on the timer thread. The timer
-		/// callback calls FindForm on it without a null check.
+		/// The sync control may be null, in which case handlers run on the timer thread and server
+		/// queries have no owner form.
 		/// </summary>
 		internal MessageMonitor(RLAWebClient webClient,
                       System.Windows.Forms.Control syncObj)
@@ -255,7 +255,7 @@ namespace RLAChat
 			List<TextMessage> chatmessages = new List<TextMessage>();
 
 			JsonGetMessagesReply reply = m.fWebCl.QueryServer<JsonGetMessagesReply>(
-		                                                            m.fSyncObj.FindForm(),
+		                                                            m.fSyncObj?.FindForm(),
 		                                                            q,
 		                                                            SRV_MESSAGE_FUNC,
 		                                                            m.Token,

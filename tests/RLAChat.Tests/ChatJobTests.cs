@@ -33,6 +33,24 @@ namespace RLAChat.Tests
         }
 
         [Fact]
+        public void PollingWithoutASyncControlDeliversOnTheTimerThread()
+        {
+            Send(new JsonSendChatQuery(new List<string> { BenGuid }, "Admin Anna", "Hello Ben"), AdminToken, AdminSecret);
+            var monitor = (MessageMonitor)Activator.CreateInstance(typeof(MessageMonitor),
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new object[] { Web, null }, null);
+            string text = null;
+            monitor.ChatMessagesArrived += (s, e) => text = e.Messages.Single().Text;
+
+            using (monitor)
+            {
+                Call(monitor, "Initialize", BenToken, BenSecret, 100);
+                Call(monitor, "Start");
+                Assert.True(Pump(() => text != null));
+            }
+            Assert.Equal("Hello Ben", text);
+        }
+
+        [Fact]
         public void AdminReceivesEachSenderInItsOwnTab()
         {
             var admin = Window(true);
@@ -94,9 +112,12 @@ namespace RLAChat.Tests
             });
             Answer(form => form is ProgressDialog && (form.DialogResult = DialogResult.Cancel) == DialogResult.Cancel, 20000);
 
+            Editor(user, "admin").Text = "See the report";
             Call(Chat(user, "admin"), "UploadFile", file);
 
+            Assert.Equal("", Editor(user, "admin").Text);
             Assert.True(Pump(() => Text(admin, BenGuid).Contains("report.txt")));
+            Assert.Contains("See the report", Text(admin, BenGuid));
             RichTextBox output = Output(admin, BenGuid);
             Assert.Contains("File attachment file:#1 (11 bytes): report.txt", output.Text);
             var at = output.GetPositionFromCharIndex(output.Text.IndexOf("file:#1") + 2);
