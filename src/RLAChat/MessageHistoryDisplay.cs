@@ -48,6 +48,7 @@ namespace RLAChat
 		{
 			// Remove MessageBox from panel
 			this.messagesPanel.Controls.Remove((MessageControl)sender);
+			((MessageControl)sender).Dispose();
 		}
 
 		#region Overrides

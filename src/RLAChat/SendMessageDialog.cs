@@ -36,17 +36,19 @@ namespace RLAChat
 
 			string error = null;
 			bool retry;
-			// Retries only while the user chooses retry. If the user declines, the dialog still
-			// returns OK, so callers cannot tell a send from a failure.
+			JsonReply reply;
+			// Retries only while the user chooses retry. If the user declines, the dialog stays
+			// open with the text, so only a sent message closes it with OK.
 			do
 			{
-				JsonReply reply = this.fRlaWebCl.QueryServer<JsonReply>(this, q, SRV_SENDMESSAGE_FUNC, this.fToken, this.fSecret, null, true, ref error);
+				reply = this.fRlaWebCl.QueryServer<JsonReply>(this, q, SRV_SENDMESSAGE_FUNC, this.fToken, this.fSecret, null, true, ref error);
 				retry = false;
 				if (reply == null)
 					retry = ErrorDialog.ShowRetryMessage(ASLang.Translate("~The_message_could_not_be_sent_n_n_0_"), error);
 			} while (retry);
 
-			this.DialogResult = System.Windows.Forms.DialogResult.OK;
+			if (reply != null)
+				this.DialogResult = System.Windows.Forms.DialogResult.OK;
 		}
 
 		private void message_TextChanged(object sender, EventArgs e)
