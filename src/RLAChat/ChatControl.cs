@@ -167,13 +167,14 @@ namespace RLAChat {
             JsonSendChatAttachmentQuery chatMessage = new JsonSendChatAttachmentQuery(recipients,
                 fIsAdmin ? SenderName : null, text, result, filePath, size);
 
-            // The text goes with the file, so it leaves the editor as in SendMessage.
-            float zoomFactor = chatEditor.ZoomFactor;
-            chatEditor.Clear();
-            chatEditor.ZoomFactor = 1.0f;
-            chatEditor.ZoomFactor = zoomFactor;
-
-            uploader.UploadFile(chatMessage, true, filePath);
+            // Once sent, the text leaves the editor as in SendMessage; after a failed upload it
+            // stays there to be sent again.
+            if (uploader.UploadFile(chatMessage, true, filePath)) {
+                float zoomFactor = chatEditor.ZoomFactor;
+                chatEditor.Clear();
+                chatEditor.ZoomFactor = 1.0f;
+                chatEditor.ZoomFactor = zoomFactor;
+            }
         }
 
         public void Cut() {
