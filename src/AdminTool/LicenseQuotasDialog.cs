@@ -52,6 +52,8 @@ namespace AdminTool
             if (initialMax > -1)
             {
                 MaxUpDown.Value = initialMax;
+                // As in MaxUpDown_ValueChanged, a maximum above 0 is the minimum's ceiling.
+                MinUpDown.Maximum = initialMax > 0 ? initialMax : maximum;
             }
             else
             {
@@ -108,6 +110,11 @@ namespace AdminTool
         private void NoMaxCheckBox_CheckedChanged(object sender, EventArgs e)
         {
             MaxUpDown.Enabled = !NoMaxCheckBox.Checked;
+            // A maximum below the minimum is first raised to it, so unchecking keeps the minimum.
+            if (!NoMaxCheckBox.Checked && MaxUpDown.Value < MinUpDown.Value)
+            {
+                MaxUpDown.Value = MinUpDown.Value;
+            }
             // When unchecked, the current maximum value becomes the minimum's ceiling again.
             MinUpDown.Maximum = NoMaxCheckBox.Checked ? fMaximum : MaxUpDown.Value;
         }

@@ -32,10 +32,9 @@ namespace AdminTool
         #region Helper Methods
 
         /// <summary>
-        /// The order of the two times does not matter, because Duration() takes the absolute value.
-        /// For example, 22:00 to 06:00 gives start 79200 and duration 57600, not a window over
-        /// midnight. Fractions of a second are truncated. Null is returned only if something
-        /// throws.
+        /// An end earlier than the start is on the next day: 22:00 to 06:00 gives start 79200 and
+        /// duration 28800, a window over midnight. Fractions of a second are truncated. Null is
+        /// returned only if something throws.
         /// </summary>
         public static TimeSlot Create(TimeSpan startTimeOfDay, TimeSpan endTimeOfDay, Weekday weekdays)
         {
@@ -43,7 +42,10 @@ namespace AdminTool
             {
                 double start = startTimeOfDay.TotalSeconds;
                 TimeSpan durationSpan = endTimeOfDay.Subtract(startTimeOfDay);
-                durationSpan = durationSpan.Duration();
+                if (durationSpan < TimeSpan.Zero)
+                {
+                    durationSpan = durationSpan.Add(TimeSpan.FromDays(1));
+                }
                 double duration = durationSpan.TotalSeconds;
 
                 return new TimeSlot()

@@ -156,9 +156,9 @@ namespace AdminTool
       else
       {
         // With a start of 08:00 and an end of 18:00 this gives 36000 s. The pickers only show the
-        // time, and Duration() makes the result non-negative.
-        TimeSlot.Duration = (int)(dateTimePickerEnd.Value.Subtract(dateTimePickerStart.Value)
-          .Duration().TotalSeconds);
+        // time, so only their times count, and an earlier end is on the next day.
+        TimeSlot.Duration = TimeSlot.Create(dateTimePickerStart.Value.TimeOfDay,
+          dateTimePickerEnd.Value.TimeOfDay, TimeSlot.Weekdays).Duration;
       }
     }
 

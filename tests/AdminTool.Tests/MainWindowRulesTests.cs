@@ -82,6 +82,46 @@ namespace AdminTool.Tests
             Assert.Equal(storedMax, stored.Max);
         }
 
+        [Fact]
+        public void UncheckingNoMaximumKeepsTheMinimum()
+        {
+            LogIn();
+            using (var dialog = Window.CreateLicenseQuotasDialog(new JsonGroupLicenseQuotasReply { Min = 5, Max = -1 }))
+            {
+                dialog.NoMaxCheckBox.Checked = false;
+                Assert.Equal(5, dialog.MinUpDown.Value);
+                Assert.Equal(5, dialog.MaxUpDown.Value);
+            }
+        }
+
+        [Fact]
+        public void TheMinimumStaysWithinTheMaximumTheDialogOpensWith()
+        {
+            LogIn();
+            using (var dialog = Window.CreateLicenseQuotasDialog(new JsonGroupLicenseQuotasReply { Min = 2, Max = 8 }))
+            {
+                dialog.MinUpDown.Text = "12";
+                Assert.Equal(8, dialog.MinUpDown.Value);
+            }
+        }
+
+        /// <summary>
+        /// A time slot whose end is earlier than its start runs over midnight to the next day.
+        /// </summary>
+        [Fact]
+        public void AnEndBeforeTheStartIsOnTheNextDay()
+        {
+            using (var dialog = new TimeSlotEditDialog())
+            {
+                var start = (DateTimePicker)Field(dialog, "dateTimePickerStart");
+                var end = (DateTimePicker)Field(dialog, "dateTimePickerEnd");
+                start.Value = start.Value.Date.AddHours(22);
+                end.Value = end.Value.Date.AddHours(6);
+                Assert.Equal(22 * 3600, dialog.TimeSlot.StartTime);
+                Assert.Equal(8 * 3600, dialog.TimeSlot.Duration);
+            }
+        }
+
         [Theory]
         [InlineData("Class-B", null, true, false)]
         [InlineData("Class-A", "Mars/Base", false, false)]
