@@ -328,8 +328,12 @@ namespace AdminTool
                 return;
             }
 
-            // RunWorkerAsync throws if the worker is still busy, for example when OK is clicked
-            // again during a request.
+            // RunWorkerAsync throws if the worker is still busy, so OK clicked again during a
+            // request is ignored.
+            if (backgroundWorker.IsBusy)
+            {
+                return;
+            }
             backgroundWorker.RunWorkerAsync();
         }
 
@@ -350,16 +354,17 @@ namespace AdminTool
             };
 
             // The spinner is reset only when the callback returns. If it throws, e.Result stays
-            // unset and the completion handler reads the exception instead.
+            // unset and the completion handler shows the exception instead.
             this.ShowActivityAnimation = false;
         }
 
         // What happens after the task has been completed.
         private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // When DoWork threw, reading e.Result raises the stored exception here on the UI
-            // thread.
-            var result = (BackgroundWorkerResult)e.Result;
+            // When DoWork threw, reading e.Result would raise the stored exception here on the UI
+            // thread, so its message is shown as the error instead.
+            var result = e.Error == null ? (BackgroundWorkerResult)e.Result
+                : new BackgroundWorkerResult { Error = e.Error.Message };
             // Only a reply with status 0 counts as success. A null reply or any other status keeps
             // the dialog open and shows the error.
             if (result.Reply != null && result.Reply.Status == 0)
@@ -369,7 +374,8 @@ namespace AdminTool
             else
             {
                 // The error text from the callback is appended directly to the translated prefix.
-                // A null error leaves just the prefix.
+                // A null error leaves just the prefix. The spinner is still on if DoWork threw.
+                this.messageLabel.Image = null;
                 ErrorMessage = ASLang.Translate("~FailedToSetScheduleForGroup") + result.Error;
             }
         }

@@ -230,8 +230,12 @@ namespace AdminTool
                     else
                     {
                         // Only the image is cleared; the text stays whatever the action last set
-                        // through Message.
+                        // through Message, or becomes the error if the action threw.
                         labelMessage.Image = null;
+                        if (b.Error != null)
+                        {
+                            labelMessage.Text = b.Error.Message;
+                        }
 
                         textBoxUserName.Enabled = true;
                         textBoxPassword.Enabled = true;
@@ -283,16 +287,16 @@ namespace AdminTool
                 if (sender == textBoxUserName)
                 {
                     RemoveWhitespace(textBoxUserName);
-                    // Each box is validated only when its own text changes, so the flags can go
-                    // stale: changing the first password after the second one leaves
-                    // _validPassword2 as it was. The button enables only when all four flags are
-                    // true. Minimums: user name 6, password 8, ticket 1.
+                    // Each box is validated when its own text changes, and the second password
+                    // again when the first one changes. The button enables only when all four
+                    // flags are true. Minimums: user name 6, password 8, ticket 1.
                     _validUserName = DoInputValidation(textBoxUserName, labelUserName, 6);
                 }
                 else if (sender == textBoxPassword)
                 {
                     RemoveWhitespace(textBoxPassword);
                     _validPassword = DoInputValidation(textBoxPassword, labelPassword, 8) && VerifyPasswordCriteria();
+                    _validPassword2 = _validPassword && textBoxPassword2.TextLength > 0 && CheckThatPasswordsMatch();
                 }
                 else if (sender == textBoxPassword2)
                 {

@@ -92,6 +92,21 @@ namespace AdminTool.Tests
         }
 
         [Fact]
+        public void AccountCreationWaitsForMatchingPasswordsAfterTheFirstChanges()
+        {
+            WithDialog<ManageAccountDialog>(() => Call(Window, "fCreateAccount"), dialog =>
+            {
+                foreach (var (box, text) in new[] { ("textBoxUserName", "newadmin"), ("textBoxPassword", "password123"),
+                    ("textBoxPassword2", "password123"), ("textBoxTicketNumber", "AAAAA-BBBBB-CCCCC-DDDDD-EEEEE") })
+                    ((TextBox)Field(dialog, box)).Text = text;
+                var create = (Button)Field(dialog, "buttonPerformAction");
+                Assert.True(create.Enabled);
+                ((TextBox)Field(dialog, "textBoxPassword")).Text = "password999";
+                Assert.False(create.Enabled);
+            });
+        }
+
+        [Fact]
         public void NewGroupWithItsFirstPassword()
         {
             LogIn();
@@ -174,6 +189,36 @@ namespace AdminTool.Tests
             });
             Assert.True(Window.Groups["Class-A"].HasTimeSlots());
             Assert.Equal("Europe/Berlin", Window.Groups["Class-A"].TimeSlotInfo.TimeZone);
+        }
+
+        [Fact]
+        public void OkClickedAgainWhileTheScheduleIsStoredIsIgnored()
+        {
+            LogIn();
+            Select("fGroupList", "Class-A");
+            WithDialog<GroupScheduleDialog>(() => Call(Window, "fGroupSchedule"), dialog =>
+            {
+                dialog.Schedule = Window.Groups["Class-B"].TimeSlotInfo.CreateCopy();
+                Call(dialog, "buttonOK_Click", dialog, EventArgs.Empty);
+                Call(dialog, "buttonOK_Click", dialog, EventArgs.Empty);
+                Assert.True(PumpUntil(() => dialog.DialogResult != DialogResult.None, 10000));
+                Assert.Equal(DialogResult.OK, dialog.DialogResult);
+            });
+        }
+
+        [Fact]
+        public void AScheduleRequestThatThrowsShowsItsErrorInTheDialog()
+        {
+            LogIn();
+            using (var failing = new GroupScheduleDialog("Class-A", null,
+                (form, group, schedule) => throw new System.Net.WebException("Connection lost"), Window.Groups))
+                WithDialog<GroupScheduleDialog>(() => failing.ShowDialog(Window), dialog =>
+                {
+                    dialog.Schedule = Window.Groups["Class-B"].TimeSlotInfo.CreateCopy();
+                    Call(dialog, "buttonOK_Click", dialog, EventArgs.Empty);
+                    var message = (Label)Field(dialog, "messageLabel");
+                    Assert.True(PumpUntil(() => message.Text.EndsWith("Connection lost"), 10000), message.Text);
+                });
         }
 
         [Fact]
