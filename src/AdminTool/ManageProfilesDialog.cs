@@ -142,8 +142,9 @@ namespace AdminTool
             }
             PopulateListView(_prodId?.Profiles);
          }
-         catch
+         catch (Exception ex)
          {
+            ErrorDialog.ShowWarning(ASLang.Translate("~RequestProcessingErrorOccurred_0_1"), null, ex.Message);
          }
       }
       /// <summary>
@@ -228,8 +229,9 @@ namespace AdminTool
                }
             }
          }
-         catch
+         catch (Exception ex)
          {
+            ErrorDialog.ShowWarning(ASLang.Translate("~RequestProcessingErrorOccurred_0_1"), null, ex.Message);
          }
       }
 
@@ -320,8 +322,9 @@ namespace AdminTool
             listViewProfiles.Items.Remove(listViewProfiles.SelectedItems[0]);
             _prodId.Profiles.Remove(selectedProfile);
          }
-         catch
+         catch (Exception ex)
          {
+            ErrorDialog.ShowWarning(ASLang.Translate("~RequestProcessingErrorOccurred_0_1"), null, ex.Message);
          }
       }
 
