@@ -382,8 +382,9 @@ namespace AdminTool
                ErrorDialog.ShowWarning(ASLang.Translate("~DownloadFailed"));
             }
          }
-         catch
+         catch (Exception ex)
          {
+            ErrorDialog.ShowWarning(ASLang.Translate("~RequestProcessingErrorOccurred_0_1"), null, ex.Message);
          }
       }
 
