@@ -307,26 +307,12 @@ namespace VellaZo.Tests
                 WizardFrame frame = WizardUi.Open("ticket=" + Ticket);
                 WizardUi.AnswerBoxes(DialogResult.OK);
                 WizardUi.Click(WizardFrame.welcomePage, "nextButton_Click");
+                // the browser button leaves the running lookup alone
+                WizardUi.Click(WizardFrame.welcomePage, "OpenBrowserButton_Click");
                 Assert.True(WizardUi.PumpUntil(() => WizardUi.Boxes.Count > 0));
                 Assert.Equal(new[] { Text("~MessageCannotAccessLicenseServer") }, WizardUi.Boxes);
                 Assert.False(WizardFrame.licensesPage.Visible);
                 Assert.True(WizardUi.Get<TextBox>(WizardFrame.welcomePage, "ticket1_tb").Enabled);
-                WizardUi.Close(frame);
-            });
-        }
-
-        [Fact]
-        public void BrowserButtonDuringTheTicketLookupLeavesTheLookupAlone()
-        {
-            standIns.Value.ToString();
-            WizardUi.Run(() =>
-            {
-                WizardFrame frame = WizardUi.Open("ticket=" + Ticket);
-                WizardUi.AnswerBoxes(DialogResult.OK);
-                WizardUi.Click(WizardFrame.welcomePage, "nextButton_Click");
-                WizardUi.Click(WizardFrame.welcomePage, "OpenBrowserButton_Click");
-                Assert.True(WizardUi.PumpUntil(() => WizardUi.Boxes.Count > 0));
-                Assert.Equal(new[] { Text("~MessageCannotAccessLicenseServer") }, WizardUi.Boxes);
                 WizardUi.Close(frame);
             });
         }
