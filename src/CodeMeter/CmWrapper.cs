@@ -40,99 +40,99 @@ namespace CodeMeter
 
         private static CheckEventsDelegate checkEvents;
 
-        [DllImport("WibuCm32.dll", EntryPoint = "CmListRemoteUpdate", CallingConvention = Convention)]
+        [DllImport(Library32, EntryPoint = "CmListRemoteUpdate", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateWin32(String A_0, Byte[] A_1, UInt32 A_2);
 
-        [DllImport("WibuCm64.dll", EntryPoint = "CmListRemoteUpdate", CallingConvention = Convention)]
+        [DllImport(Library64, EntryPoint = "CmListRemoteUpdate", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateWin64(String A_0, Byte[] A_1, UInt32 A_2);
 
-        [DllImport("libwibucm.so", EntryPoint = "CmListRemoteUpdate", CallingConvention = Convention)]
+        [DllImport(LibraryLinux32, EntryPoint = "CmListRemoteUpdate", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateLinux32(String A_0, Byte[] A_1, UInt32 A_2);
 
-        [DllImport("libwibucm.so", EntryPoint = "CmListRemoteUpdate", CallingConvention = Convention)]
+        [DllImport(LibraryLinux64, EntryPoint = "CmListRemoteUpdate", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateLinux64(String A_0, Byte[] A_1, UInt32 A_2);
 
-        [DllImport("WibuCmMacX", EntryPoint = "CmListRemoteUpdate", CallingConvention = Convention)]
+        [DllImport(LibraryMac, EntryPoint = "CmListRemoteUpdate", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateMac(String A_0, Byte[] A_1, UInt32 A_2);
 
         /// <summary>
         /// This overload passes the fourth argument as a raw pointer; the one below passes a
         /// managed byte array to the same entry point.
         /// </summary>
-        [DllImport("WibuCm32.dll", EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
+        [DllImport(Library32, EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateBufferWin32(UInt32 A_0, Byte[] A_1, UInt32 A_2, IntPtr A_3, UInt32 A_4);
 
-        [DllImport("WibuCm64.dll", EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
+        [DllImport(Library64, EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateBufferWin64(UInt32 A_0, Byte[] A_1, UInt32 A_2, IntPtr A_3, UInt32 A_4);
 
-        [DllImport("libwibucm.so", EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
+        [DllImport(LibraryLinux32, EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateBufferLinux32(UInt32 A_0, Byte[] A_1, UInt32 A_2, IntPtr A_3, UInt32 A_4);
 
-        [DllImport("libwibucm.so", EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
+        [DllImport(LibraryLinux64, EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateBufferLinux64(UInt32 A_0, Byte[] A_1, UInt32 A_2, IntPtr A_3, UInt32 A_4);
 
-        [DllImport("WibuCmMacX", EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
+        [DllImport(LibraryMac, EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateBufferMac(UInt32 A_0, Byte[] A_1, UInt32 A_2, IntPtr A_3, UInt32 A_4);
 
-        [DllImport("WibuCm32.dll", EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
+        [DllImport(Library32, EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateBufferWin32(UInt32 A_0, Byte[] A_1, UInt32 A_2, Byte[] A_3, UInt32 A_4);
 
-        [DllImport("WibuCm64.dll", EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
+        [DllImport(Library64, EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateBufferWin64(UInt32 A_0, Byte[] A_1, UInt32 A_2, Byte[] A_3, UInt32 A_4);
 
-        [DllImport("libwibucm.so", EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
+        [DllImport(LibraryLinux32, EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateBufferLinux32(UInt32 A_0, Byte[] A_1, UInt32 A_2, Byte[] A_3, UInt32 A_4);
 
-        [DllImport("libwibucm.so", EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
+        [DllImport(LibraryLinux64, EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateBufferLinux64(UInt32 A_0, Byte[] A_1, UInt32 A_2, Byte[] A_3, UInt32 A_4);
 
-        [DllImport("WibuCmMacX", EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
+        [DllImport(LibraryMac, EntryPoint = "CmListRemoteUpdateBuffer", CallingConvention = Convention)]
         private static extern Int32 ListRemoteUpdateBufferMac(UInt32 A_0, Byte[] A_1, UInt32 A_2, Byte[] A_3, UInt32 A_4);
 
-        [DllImport("WibuCm32.dll", EntryPoint = "CmGetLastErrorCode", CallingConvention = Convention)]
+        [DllImport(Library32, EntryPoint = "CmGetLastErrorCode", CallingConvention = Convention)]
         private static extern Int32 GetLastErrorCodeWin32();
 
-        [DllImport("WibuCm64.dll", EntryPoint = "CmGetLastErrorCode", CallingConvention = Convention)]
+        [DllImport(Library64, EntryPoint = "CmGetLastErrorCode", CallingConvention = Convention)]
         private static extern Int32 GetLastErrorCodeWin64();
 
-        [DllImport("libwibucm.so", EntryPoint = "CmGetLastErrorCode", CallingConvention = Convention)]
+        [DllImport(LibraryLinux32, EntryPoint = "CmGetLastErrorCode", CallingConvention = Convention)]
         private static extern Int32 GetLastErrorCodeLinux32();
 
-        [DllImport("libwibucm.so", EntryPoint = "CmGetLastErrorCode", CallingConvention = Convention)]
+        [DllImport(LibraryLinux64, EntryPoint = "CmGetLastErrorCode", CallingConvention = Convention)]
         private static extern Int32 GetLastErrorCodeLinux64();
 
-        [DllImport("WibuCmMacX", EntryPoint = "CmGetLastErrorCode", CallingConvention = Convention)]
+        [DllImport(LibraryMac, EntryPoint = "CmGetLastErrorCode", CallingConvention = Convention)]
         private static extern Int32 GetLastErrorCodeMac();
 
-        [DllImport("WibuCm32.dll", EntryPoint = "CmCryptEcies", CallingConvention = Convention)]
-        private static extern Int32 CryptEciesWin32(Byte[] A_0, UInt32 A_1, Byte[] A_2, UInt32 A_3);
+        [DllImport(Library32, EntryPoint = "CmCryptEcies", CallingConvention = Convention)]
+        private static extern Int32 CryptEciesWin32(Byte[] data, UInt32 dataLength, Byte[] key, UInt32 keyLength);
 
-        [DllImport("WibuCm64.dll", EntryPoint = "CmCryptEcies", CallingConvention = Convention)]
-        private static extern Int32 CryptEciesWin64(Byte[] A_0, UInt32 A_1, Byte[] A_2, UInt32 A_3);
+        [DllImport(Library64, EntryPoint = "CmCryptEcies", CallingConvention = Convention)]
+        private static extern Int32 CryptEciesWin64(Byte[] data, UInt32 dataLength, Byte[] key, UInt32 keyLength);
 
-        [DllImport("libwibucm.so", EntryPoint = "CmCryptEcies", CallingConvention = Convention)]
-        private static extern Int32 CryptEciesLinux32(Byte[] A_0, UInt32 A_1, Byte[] A_2, UInt32 A_3);
+        [DllImport(LibraryLinux32, EntryPoint = "CmCryptEcies", CallingConvention = Convention)]
+        private static extern Int32 CryptEciesLinux32(Byte[] data, UInt32 dataLength, Byte[] key, UInt32 keyLength);
 
-        [DllImport("libwibucm.so", EntryPoint = "CmCryptEcies", CallingConvention = Convention)]
-        private static extern Int32 CryptEciesLinux64(Byte[] A_0, UInt32 A_1, Byte[] A_2, UInt32 A_3);
+        [DllImport(LibraryLinux64, EntryPoint = "CmCryptEcies", CallingConvention = Convention)]
+        private static extern Int32 CryptEciesLinux64(Byte[] data, UInt32 dataLength, Byte[] key, UInt32 keyLength);
 
-        [DllImport("WibuCmMacX", EntryPoint = "CmCryptEcies", CallingConvention = Convention)]
-        private static extern Int32 CryptEciesMac(Byte[] A_0, UInt32 A_1, Byte[] A_2, UInt32 A_3);
+        [DllImport(LibraryMac, EntryPoint = "CmCryptEcies", CallingConvention = Convention)]
+        private static extern Int32 CryptEciesMac(Byte[] data, UInt32 dataLength, Byte[] key, UInt32 keyLength);
 
-        [DllImport("WibuCm32.dll", EntryPoint = "CmCheckEvents", CallingConvention = Convention)]
-        private static extern Int32 CheckEventsWin32(UInt32 A_0);
+        [DllImport(Library32, EntryPoint = "CmCheckEvents", CallingConvention = Convention)]
+        private static extern Int32 CheckEventsWin32(UInt32 option);
 
-        [DllImport("WibuCm64.dll", EntryPoint = "CmCheckEvents", CallingConvention = Convention)]
-        private static extern Int32 CheckEventsWin64(UInt32 A_0);
+        [DllImport(Library64, EntryPoint = "CmCheckEvents", CallingConvention = Convention)]
+        private static extern Int32 CheckEventsWin64(UInt32 option);
 
-        [DllImport("libwibucm.so", EntryPoint = "CmCheckEvents", CallingConvention = Convention)]
-        private static extern Int32 CheckEventsLinux32(UInt32 A_0);
+        [DllImport(LibraryLinux32, EntryPoint = "CmCheckEvents", CallingConvention = Convention)]
+        private static extern Int32 CheckEventsLinux32(UInt32 option);
 
-        [DllImport("libwibucm.so", EntryPoint = "CmCheckEvents", CallingConvention = Convention)]
-        private static extern Int32 CheckEventsLinux64(UInt32 A_0);
+        [DllImport(LibraryLinux64, EntryPoint = "CmCheckEvents", CallingConvention = Convention)]
+        private static extern Int32 CheckEventsLinux64(UInt32 option);
 
-        [DllImport("WibuCmMacX", EntryPoint = "CmCheckEvents", CallingConvention = Convention)]
-        private static extern Int32 CheckEventsMac(UInt32 A_0);
+        [DllImport(LibraryMac, EntryPoint = "CmCheckEvents", CallingConvention = Convention)]
+        private static extern Int32 CheckEventsMac(UInt32 option);
 
         internal static Boolean IsLibraryLoaded()
         {
@@ -209,9 +209,9 @@ namespace CodeMeter
 
         private delegate Int32 GetLastErrorCodeDelegate();
 
-        private delegate Int32 CryptEciesDelegate(Byte[] A_0, UInt32 A_1, Byte[] A_2, UInt32 A_3);
+        private delegate Int32 CryptEciesDelegate(Byte[] data, UInt32 dataLength, Byte[] key, UInt32 keyLength);
 
-        private delegate Int32 CheckEventsDelegate(UInt32 A_0);
+        private delegate Int32 CheckEventsDelegate(UInt32 option);
     }
 
     internal partial class HostProcess
