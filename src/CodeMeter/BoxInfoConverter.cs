@@ -132,10 +132,10 @@ namespace CodeMeter
 	{
 		private const string KernelLibrary = "kernel32.dll";
 
-		[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall)]
+		[DllImport(KernelLibrary, CallingConvention = CallingConvention.StdCall)]
 		private static extern IntPtr GetModuleHandle(IntPtr moduleName);
 
-		[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+		[DllImport(KernelLibrary, CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 		private static extern int GetModuleFileName(IntPtr module, StringBuilder fileName, int size);
 
 		public static IntPtr AllocateMemory(int size)
@@ -188,7 +188,7 @@ namespace CodeMeter
 		internal enum PointerWidth : uint
 		{
 			Bits32 = 32u,
-			Bits64 = 0x40u
+			Bits64 = 64u
 		}
 
 		private partial class DefaultArchitectureDetector : ArchitectureDetector
