@@ -77,7 +77,7 @@ namespace CodeMeter
             return Path.Combine(Path.GetDirectoryName(codeBase.LocalPath + codeBase.Fragment), ServiceHelper.GetExecutableName());
         }
 
-        private Boolean IsServiceRunning(Boolean first, Boolean second)
+        private Boolean IsServiceRunning(Boolean refresh, Boolean wait)
         {
             // Under Mono the service check is skipped and the service is always reported as
             // running.
@@ -86,7 +86,7 @@ namespace CodeMeter
                 return true;
             }
 
-            return ServiceHelper.IsServiceRunning(first, second);
+            return ServiceHelper.IsServiceRunning(refresh, wait);
         }
 
         private Boolean IsRunning()
