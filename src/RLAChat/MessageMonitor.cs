@@ -82,7 +82,7 @@ namespace RLAChat
 							System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 
 				if (fIsStarted)
-					fStartTechTimer();
+					fStartTimer();
 			}
 		}
 
@@ -124,7 +124,7 @@ namespace RLAChat
 			}
 		}
 
-		internal void ClearTechnologies()
+		internal void Reset()
 		{
 			lock (_lockObject)
 			{
@@ -155,7 +155,7 @@ namespace RLAChat
 					return;
 
 				fIsStarted = true;
-				fStartTechTimer();
+				fStartTimer();
 			}
 		}
 
@@ -167,7 +167,7 @@ namespace RLAChat
 					return;
 
 				fIsStarted = false;
-				fStopTechTimer();
+				fStopTimer();
 			}
         }
 
@@ -233,7 +233,7 @@ namespace RLAChat
 		#region Private Methods
 
 		/// <summary>
-		/// Callback method used by the GetMessagesTimer.
+		/// Callback method used by the Timer.
 		/// </summary>
 		/// <param name="state">The current MessageMonitor object</param>
 		private static void fTimerCallback(object state)
@@ -267,9 +267,9 @@ namespace RLAChat
 			// if the administrator is online, since the flag starts false.
 			if (reply != null && reply.Status == 0)
 			{
-				bool AdminWasOnline = m.AdminOnline;
+				bool adminWasOnline = m.AdminOnline;
 				m.AdminOnline = reply.AdminOnline > 0;
-				if (AdminWasOnline != (reply.AdminOnline > 0))
+				if (adminWasOnline != (reply.AdminOnline > 0))
 					fRaiseAdminStatusEvent(m, m.AdminStatusChanged, m.AdminOnline);
 			}
 
@@ -312,14 +312,14 @@ namespace RLAChat
 				// Interval is a due time with no period. An interval of 0 re-arms at once, so it
 				// polls continuously rather than disabling.
 				if (m.fIsStarted)
-					m.fStartTechTimer();
+					m.fStartTimer();
 			}
 		}
 
 		/// <summary>
 		/// Starts the timer for the next message check.
 		/// </summary>
-		private void fStartTechTimer()
+		private void fStartTimer()
 		{
 			if (this.Timer != null)
 				this.Timer.Change(this.Interval, System.Threading.Timeout.Infinite);
@@ -328,7 +328,7 @@ namespace RLAChat
 		/// <summary>
 		/// Stops the timer.
 		/// </summary>
-		private void fStopTechTimer()
+		private void fStopTimer()
 		{
 			if (this.Timer != null)
 				this.Timer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
