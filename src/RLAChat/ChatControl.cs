@@ -23,7 +23,7 @@ namespace RLAChat {
         /// view.
         /// </summary>
         private const int WM_VSCROLL = 0x115;
-        private const int SBOTTOM = 7;
+        private const int SB_BOTTOM = 7;
 
         private RLAWebClient fWebCl;
         private ChatWindow fChatWindow;
@@ -244,7 +244,7 @@ namespace RLAChat {
             chatOutput.SelectionColor = chatOutput.ForeColor;
 
             _ = NativeMethods.SendMessage(chatOutput.Handle,
-                WM_VSCROLL, (IntPtr)SBOTTOM, IntPtr.Zero);
+                WM_VSCROLL, (IntPtr)SB_BOTTOM, IntPtr.Zero);
         }
 
         #region SendMessage

@@ -6,7 +6,7 @@ namespace RLAChat
 		/// Win32 scroll message and the scroll code that moves a scrollbar to its bottom.
 		/// </summary>
 		public const int	WM_VSCROLL = 0x0115,
-							SB_PAGEBOTTOM = 7;
+							SB_BOTTOM = 7;
 
 		/// <summary>
 		/// Relative to HKEY_CURRENT_USER; RegistrySettings prepends the hive.

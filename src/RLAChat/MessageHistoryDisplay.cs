@@ -34,7 +34,7 @@ namespace RLAChat
 			mControl.Width = this.messagesPanel.ClientSize.Width;
 
 			// Scroll panel down to show new control
-			NativeMethods.SendMessage(this.messagesPanel.Handle, Globals.WM_VSCROLL, (IntPtr)Globals.SB_PAGEBOTTOM, IntPtr.Zero);
+			NativeMethods.SendMessage(this.messagesPanel.Handle, Globals.WM_VSCROLL, (IntPtr)Globals.SB_BOTTOM, IntPtr.Zero);
 		}
 
 		#endregion
