@@ -301,7 +301,7 @@ namespace RLAChat {
 
         private void fChatMsgBgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             // A null Result (success) fails the pattern, so nothing is appended.
-            if ((string)e.Result is string error) {
+            if (e.Result is string error) {
                 AppendError(error);
             }
 
@@ -310,7 +310,7 @@ namespace RLAChat {
         }
 
         private void fFileUploadBgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
-            if ((string)e.Result is string error) {
+            if (e.Result is string error) {
                 AppendError(error);
             }
 
