@@ -59,7 +59,7 @@ namespace RLAChat {
 
         #endregion
 
-        #region Public Intrerface
+        #region Public Interface
 
         public string Token { get; set; }
 
@@ -266,12 +266,12 @@ namespace RLAChat {
 
             // Each send gets its own worker, so several sends can be in flight and their errors
             // may show in any order. The completed handler disposes it.
-            BackgroundWorker fChatMsgBgWorker = new BackgroundWorker();
+            BackgroundWorker chatMsgBgWorker = new BackgroundWorker();
             JsonSendChatQuery chatMessage = new JsonSendChatQuery(recipients,
                 fIsAdmin ? SenderName : null, text);
-            fChatMsgBgWorker.DoWork += new DoWorkEventHandler(fChatMsgBgWorker_DoWork);
-            fChatMsgBgWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(fChatMsgBgWorker_RunWorkerCompleted);
-            fChatMsgBgWorker.RunWorkerAsync(chatMessage);
+            chatMsgBgWorker.DoWork += new DoWorkEventHandler(fChatMsgBgWorker_DoWork);
+            chatMsgBgWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(fChatMsgBgWorker_RunWorkerCompleted);
+            chatMsgBgWorker.RunWorkerAsync(chatMessage);
 
             // Prevents that "Paste()" affects the ZoomFactor
             float zoomFactor = chatEditor.ZoomFactor;
@@ -400,17 +400,17 @@ namespace RLAChat {
             // Focus is set before the dialog so it comes back to the editor.
             chatEditor.Select();
 
-            string FilePath;
+            string filePath;
             using (OpenFileDialog fileDlg = new OpenFileDialog()) {
                 fileDlg.RestoreDirectory = true;
                 if (fileDlg.ShowDialog(this) != DialogResult.OK) {
                     return;
                 }
 
-                FilePath = fileDlg.FileName;
+                filePath = fileDlg.FileName;
             }
 
-            UploadFile(FilePath);
+            UploadFile(filePath);
         }
 
         private void chatOutput_SelectionChanged(object sender, EventArgs e) {
