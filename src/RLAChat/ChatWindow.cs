@@ -383,9 +383,9 @@ namespace RLAChat
 				string error = null;
 				// The value is written empty first and then with the path, so the stored entry
 				// always ends up holding the last saved file.
-				RegistryIO.Write("HKEY_CURRENT_USER\\Software\\Zallevia Didactic\\RLA6\\Chat",
+				RegistryIO.Write("HKEY_CURRENT_USER\\" + Globals.RLA_CHAT_REGKEY,
 					"FileDownload", "", ref error);
-				RegistryIO.Write("HKEY_CURRENT_USER\\Software\\Zallevia Didactic\\RLA6\\Chat",
+				RegistryIO.Write("HKEY_CURRENT_USER\\" + Globals.RLA_CHAT_REGKEY,
 					"FileDownload", saveFileName, ref error);
 			}
 			else
