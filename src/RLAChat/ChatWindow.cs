@@ -516,7 +516,6 @@ namespace RLAChat
 		{
 			foreach (TabPage page in tabControl.TabPages)
 			{
-				var chatControl = (ChatControl)page.Tag;
 				RLAWebClient.TimeValues times = fWebCl.GetTimeValues();
 				int newInterval = activeChat ? times.ActiveChat : times.InactiveChat;
 				fMsgMonitor.ChangeInterval(newInterval);
