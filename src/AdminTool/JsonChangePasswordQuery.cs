@@ -20,7 +20,7 @@ namespace AdminTool
             : base(action)
         {
             NewPassword = newPassword;
-            Group = group ?? null;
+            Group = group;
         }
     }
 
