@@ -121,7 +121,7 @@ namespace AdminTool
 
             // Query server
             JsonAdminGetAllProfilesQuery jsonQuery = new JsonAdminGetAllProfilesQuery();
-            JsonGetAllProfilesReply jsonReply = _webClient.QueryServer<JsonGetAllProfilesReply>(this, (object)jsonQuery, _serverScript, _token, _secret, null, false, ref _errorMessage);
+            JsonGetAllProfilesReply jsonReply = _webClient.QueryServer<JsonGetAllProfilesReply>(this, jsonQuery, _serverScript, _token, _secret, null, false, ref _errorMessage);
 
             // A null reply and a non-zero Status are handled the same way. Status is passed as
             // null when there is no reply, and the error text is what QueryServer wrote into
@@ -309,7 +309,7 @@ namespace AdminTool
 
             // Query server
             JsonAdminDeleteProfileQuery jsonQuery = new JsonAdminDeleteProfileQuery(selectedProfile.ProfileId);
-            JsonReply jsonReply = _webClient.QueryServer<JsonReply>(this, (object)jsonQuery, _serverScript, _token, _secret, null, false, ref _errorMessage);
+            JsonReply jsonReply = _webClient.QueryServer<JsonReply>(this, jsonQuery, _serverScript, _token, _secret, null, false, ref _errorMessage);
 
             if ((null == jsonReply) || (0 != jsonReply.Status))
             {
