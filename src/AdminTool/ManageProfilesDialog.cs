@@ -117,18 +117,18 @@ namespace AdminTool
       {
          try
          {
-            string _errorMessage = null;
+            string errorMessage = null;
 
             // Query server
             JsonAdminGetAllProfilesQuery jsonQuery = new JsonAdminGetAllProfilesQuery();
-            JsonGetAllProfilesReply jsonReply = _webClient.QueryServer<JsonGetAllProfilesReply>(this, jsonQuery, _serverScript, _token, _secret, null, false, ref _errorMessage);
+            JsonGetAllProfilesReply jsonReply = _webClient.QueryServer<JsonGetAllProfilesReply>(this, jsonQuery, _serverScript, _token, _secret, null, false, ref errorMessage);
 
             // A null reply and a non-zero Status are handled the same way. Status is passed as
             // null when there is no reply, and the error text is what QueryServer wrote into
-            // _errorMessage.
+            // errorMessage.
             if ((null == jsonReply) || (0 != jsonReply.Status))
             {
-               ErrorDialog.ShowWarning(ASLang.Translate("~RequestProcessingErrorOccurred_0_1"), jsonReply?.Status, _errorMessage);
+               ErrorDialog.ShowWarning(ASLang.Translate("~RequestProcessingErrorOccurred_0_1"), jsonReply?.Status, errorMessage);
                return;
             }
 
@@ -305,15 +305,15 @@ namespace AdminTool
                }
             }
 
-            string _errorMessage = null;
+            string errorMessage = null;
 
             // Query server
             JsonAdminDeleteProfileQuery jsonQuery = new JsonAdminDeleteProfileQuery(selectedProfile.ProfileId);
-            JsonReply jsonReply = _webClient.QueryServer<JsonReply>(this, jsonQuery, _serverScript, _token, _secret, null, false, ref _errorMessage);
+            JsonReply jsonReply = _webClient.QueryServer<JsonReply>(this, jsonQuery, _serverScript, _token, _secret, null, false, ref errorMessage);
 
             if ((null == jsonReply) || (0 != jsonReply.Status))
             {
-               ErrorDialog.ShowWarning(ASLang.Translate("~RequestProcessingErrorOccurred_0_1"), jsonReply?.Status, _errorMessage);
+               ErrorDialog.ShowWarning(ASLang.Translate("~RequestProcessingErrorOccurred_0_1"), jsonReply?.Status, errorMessage);
                return;
             }
 
@@ -368,15 +368,15 @@ namespace AdminTool
                outputFileName = saveFileDialog.FileName;
             }
 
-            FileDownloader ProfileDownloader = FileDownloader.Create(_webClient, _token, _secret, _serverScript, this);
-            if (null == ProfileDownloader)
+            FileDownloader profileDownloader = FileDownloader.Create(_webClient, _token, _secret, _serverScript, this);
+            if (null == profileDownloader)
             {
                return;
             }
 
             JsonAdminDownloadProfileQuery jsonQuery = new JsonAdminDownloadProfileQuery(selectedProfile.ProfileId);
 
-            bool downloaded = ProfileDownloader.DownloadFile(jsonQuery, false, outputFileName);
+            bool downloaded = profileDownloader.DownloadFile(jsonQuery, false, outputFileName);
             if (false == downloaded)
             {
                ErrorDialog.ShowWarning(ASLang.Translate("~DownloadFailed"));
