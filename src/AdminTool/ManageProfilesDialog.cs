@@ -552,7 +552,7 @@ namespace AdminTool
       {
          try
          {
-            // Zero or negative timestamps show as an empty cell. For example, 86400 becomes 1
+            // Zero or negative timestamps show as an empty cell. For example, 86400 becomes 2
             // January 1970 00:00 UTC, shown in local time as short date plus short time.
             if (unixTimeUTC > 0)
             {
