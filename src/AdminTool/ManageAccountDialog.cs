@@ -266,7 +266,7 @@ namespace AdminTool
             });
         }
 
-        private void TicketLoginDialog_Load(object sender, EventArgs e)
+        private void ManageAccountDialog_Load(object sender, EventArgs e)
         {
             CreateValidationLabel();
 
@@ -791,7 +791,7 @@ namespace AdminTool
             this.Text = "~CreateNewAccount";
             this.HelpButtonClicked += new CancelEventHandler(this.ManageAccountDialog_HelpButtonClicked);
             this.FormClosing += new FormClosingEventHandler(this.ManageAccountDialog_FormClosing);
-            this.Load += new EventHandler(this.TicketLoginDialog_Load);
+            this.Load += new EventHandler(this.ManageAccountDialog_Load);
             this.HelpRequested += new HelpEventHandler(this.ManageAccountDialog_HelpRequested);
             this.KeyDown += new KeyEventHandler(this.ManageAccountDialog_KeyDown);
             this.ResumeLayout(false);
