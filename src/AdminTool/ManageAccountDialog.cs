@@ -209,14 +209,14 @@ namespace AdminTool
 
         private void SetupBackgroundWorker()
         {
-            backgroundWorkerForLogin.DoWork += new DoWorkEventHandler((a, b) =>
+            backgroundWorkerForLogin.DoWork += new DoWorkEventHandler((sender, e) =>
             {
                 // Runs on the worker thread; the action must reach controls only through the
                 // Invoke-based properties.
                 _successful = _performAction(this);
             });
 
-            backgroundWorkerForLogin.RunWorkerCompleted += new RunWorkerCompletedEventHandler((a, b) =>
+            backgroundWorkerForLogin.RunWorkerCompleted += new RunWorkerCompletedEventHandler((sender, e) =>
             {
                 // FormClosing sets _dialogClosed, so a result that comes back after the user
                 // closed the dialog is turned into Cancel instead of OK.
@@ -232,9 +232,9 @@ namespace AdminTool
                         // Only the image is cleared; the text stays whatever the action last set
                         // through Message, or becomes the error if the action threw.
                         labelMessage.Image = null;
-                        if (b.Error != null)
+                        if (e.Error != null)
                         {
-                            labelMessage.Text = b.Error.Message;
+                            labelMessage.Text = e.Error.Message;
                         }
 
                         textBoxUserName.Enabled = true;
