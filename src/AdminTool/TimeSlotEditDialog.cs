@@ -84,7 +84,7 @@ namespace AdminTool
       if (dfi.FirstDayOfWeek == DayOfWeek.Sunday)
       {
         // Rotate to the correct position
-        Point buf = checkBoxSunday.Location;
+        Point sundayLocation = checkBoxSunday.Location;
         // Each box takes the position of the day after it. Sunday goes to the top slot and
         // Saturday to the bottom one, giving Sun, Mon, ..., Sat.
         checkBoxSunday.Location = checkBoxMonday.Location;
@@ -93,23 +93,23 @@ namespace AdminTool
         checkBoxWednesday.Location = checkBoxThursday.Location;
         checkBoxThursday.Location = checkBoxFriday.Location;
         checkBoxFriday.Location = checkBoxSaturday.Location;
-        checkBoxSaturday.Location = buf;
+        checkBoxSaturday.Location = sundayLocation;
       }
       else if (dfi.FirstDayOfWeek == DayOfWeek.Saturday)
       {
         // Rotate to the correct position
-        Point buf = checkBoxSunday.Location;
+        Point sundayLocation = checkBoxSunday.Location;
         // Both weekend positions are saved before they are overwritten, giving Sat, Sun, Mon, ...,
         // Fri from top to bottom.
-        Point buf2 = checkBoxSaturday.Location;
+        Point saturdayLocation = checkBoxSaturday.Location;
 
         checkBoxSaturday.Location = checkBoxMonday.Location;
         checkBoxSunday.Location = checkBoxTuesday.Location;
         checkBoxMonday.Location = checkBoxWednesday.Location;
         checkBoxTuesday.Location = checkBoxThursday.Location;
         checkBoxWednesday.Location = checkBoxFriday.Location;
-        checkBoxThursday.Location = buf2;
-        checkBoxFriday.Location = buf;
+        checkBoxThursday.Location = saturdayLocation;
+        checkBoxFriday.Location = sundayLocation;
       }
 
       initializing = false;
