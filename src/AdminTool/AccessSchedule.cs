@@ -154,14 +154,14 @@ namespace AdminTool
               // Is the valid day of the time slot further in the future? -> add the days in between
               if (d > dayNow)
               {
-                // Example with now on Wednesday (3) at 10:00 and a slot on Monday (1) at 08:00:
-                // 28800 - 36000 = -7200, then + 86400 * (7 - 2) gives 424800 s, which is 4 days 22
-                // h to Monday 08:00.
                 nextStartTime += 24 * 60 * 60 * (d - dayNow);
               }
               else if (d < dayNow)
               {
                 // Advance to the earliest start day of the time slot
+                // Example with now on Wednesday (3) at 10:00 and a slot on Monday (1) at 08:00:
+                // 28800 - 36000 = -7200, then + 86400 * (7 - 2) gives 424800 s, which is 4 days 22
+                // h to Monday 08:00.
                 nextStartTime += 24 * 60 * 60 * (7 - (dayNow - d));
               }
               else if (nextStartTime < 0)
