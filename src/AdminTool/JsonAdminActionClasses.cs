@@ -8,7 +8,7 @@ namespace AdminTool
     /// <summary>
     /// represents an admin qury.
     /// Derive from this class to create other query classes
-    /// and use an instance of the derived class in JsonAdminAccess.SendQuery.
+    /// and use an instance of the derived class in RLAWebClient.QueryServer.
     /// This base class provides some common properties such as Version and Action needed anywhere.
     /// </summary>
     public class JsonAdminActionQuery
