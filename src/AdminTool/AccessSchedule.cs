@@ -136,7 +136,7 @@ namespace AdminTool
         // DayOfWeek numbers Sunday as 0. The day loop below is compared against this value.
         int dayNow = (int)nowLocal.DayOfWeek;
 
-        int nextStartTimeOfDayInSeconds = Int32.MaxValue;
+        int secondsToNextStart = Int32.MaxValue;
 
         foreach (var t in TimeSlots)
         {
@@ -172,12 +172,12 @@ namespace AdminTool
               }
 
               // A start at exactly the current second (0) counts as available now.
-              nextStartTimeOfDayInSeconds = Math.Min(nextStartTimeOfDayInSeconds, nextStartTime);
+              secondsToNextStart = Math.Min(secondsToNextStart, nextStartTime);
             }
           }
         }
 
-        timeSlotLocal = DateTime.Now.AddSeconds(nextStartTimeOfDayInSeconds);
+        timeSlotLocal = DateTime.Now.AddSeconds(secondsToNextStart);
       }
       catch (Exception)
       {
