@@ -60,7 +60,7 @@ namespace VellaZo {
                 if (!this.confirmationWorker.IsBusy && this.nextButton.Visible == true) {
 
                     // check if the minimum codemeter runtime is installed
-                    if (!isMinimumCodemeterRuntimeInstalled_(WizardFrame.currentServer?.ipAddress)) {
+                    if (!isMinimumCodemeterRuntimeInstalled(WizardFrame.currentServer?.ipAddress)) {
                         String message = WizardFrame.GetTranslation("~WrongCodemeterRuntimeVersionOnServer");
                         String messageBoxTitle = WizardFrame.GetTranslation("~LicenseActivationWizard");
                         DialogResult dialogOpenGatewayLicenseServer = MessageBox.Show(message, messageBoxTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);

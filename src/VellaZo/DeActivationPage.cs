@@ -81,7 +81,7 @@ namespace VellaZo {
                 if (!deActivationWorker.IsBusy && this.nextButton.Visible) {
                     // With no current server the address is null. Whatever the user answers, the
                     // method returns without starting the deactivation.
-                    if (!WizardFrame.isMinimumCodemeterRuntimeInstalled_(WizardFrame.currentServer?.ipAddress)) {
+                    if (!WizardFrame.isMinimumCodemeterRuntimeInstalled(WizardFrame.currentServer?.ipAddress)) {
                         string messageText = WizardFrame.GetTranslation("~WrongCodemeterRuntimeVersionOnServer");
                         string titleText = WizardFrame.GetTranslation("~LicenseActivationWizard");
                         DialogResult result =

@@ -93,7 +93,7 @@ namespace VellaZo
                 {
                     WizardFrame.currentServer = null;
                 }
-                else if (!WizardFrame.isMinimumCodemeterRuntimeInstalled_(WizardFrame.currentServer.ipAddress))
+                else if (!WizardFrame.isMinimumCodemeterRuntimeInstalled(WizardFrame.currentServer.ipAddress))
                 {
                     string msg = WizardFrame.GetTranslation("~WrongCodemeterRuntimeVersionOnServer");
                     string title = WizardFrame.GetTranslation("~LicenseActivationWizard");

@@ -207,7 +207,7 @@ namespace VellaZo
 			{
 				// On an outdated runtime no ticket query runs. Yes only starts the lookup of the
 				// runtime download URL, and IsBusy stops a second start.
-				if (!WizardFrame.isMinimumCodemeterRuntimeInstalled_(null))
+				if (!WizardFrame.isMinimumCodemeterRuntimeInstalled(null))
 				{
 					string errorMessage = WizardFrame.GetTranslation("~WrongCodemeterRuntimeVersion");
 					string message = WizardFrame.GetTranslation("~LicenseActivationWizard");

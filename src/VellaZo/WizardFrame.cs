@@ -284,7 +284,7 @@ namespace VellaZo {
 		/// Requires a running service of at least version major.minor of the minimum, ignoring
 		/// build and revision. With the values above, 6.59 fails and 6.60 or 7.0 pass.
 		/// </summary>
-		public static bool isMinimumCodemeterRuntimeInstalled_( string serverIpAddress ) {
+		public static bool isMinimumCodemeterRuntimeInstalled( string serverIpAddress ) {
 			int major;
 			int minor;
 			int build;
