@@ -176,13 +176,13 @@ namespace VellaZo {
             }
 
             //sending RAC data
-            string zyn;
+            string rau;
 
             // A null update from the gateway is a failure even when the call returns Ok.
             if (CodeMeterApi_AS.CodeMeterWrapper.DoDeactivation(WizardFrame.urlGatewayServer, WizardFrame.ticketInfo.ticket, firmCode, rac, licenseIds, id,
-                    container, out zyn) !=
+                    container, out rau) !=
                 CodeMeterApi_AS.CodeMeterWrapper.ReturnCode
-                    .Ok || zyn == null)
+                    .Ok || rau == null)
             {
                 data.errorCode = WizardFrame.ErrorCode.DeActivationOnServerFailed;
                 return -1;
@@ -190,7 +190,7 @@ namespace VellaZo {
 
             // The out parameter replaces container, so the receipt read and the confirmation below
             // use the container returned by the import.
-            if (!CodeMeterApi_AS.CodeMeterWrapper.SetRemoteUpdate(server, zyn, out container)) {
+            if (!CodeMeterApi_AS.CodeMeterWrapper.SetRemoteUpdate(server, rau, out container)) {
                 data.errorCode = WizardFrame.ErrorCode.CannotImportRau;
                 return -1;
             }
@@ -331,18 +331,18 @@ namespace VellaZo {
             }
 
             //sending RAC data
-            string zyn;
+            string rau;
 
             if (CodeMeterApi_AS.CodeMeterWrapper.DoDeactivation(WizardFrame.urlGatewayServer, WizardFrame.ticketInfo.ticket, firmCode, rac,
                 licenseIds, firmCodeId, container,
-                    out zyn) != CodeMeterApi_AS.CodeMeterWrapper.ReturnCode.Ok ||
-                zyn == null)
+                    out rau) != CodeMeterApi_AS.CodeMeterWrapper.ReturnCode.Ok ||
+                rau == null)
             {
                 data.errorCode = WizardFrame.ErrorCode.DeActivationOnServerFailed;
                 return false;
             }
 
-            if (!CodeMeterApi_AS.CodeMeterWrapper.SetRemoteUpdate(server, zyn, out container)) {
+            if (!CodeMeterApi_AS.CodeMeterWrapper.SetRemoteUpdate(server, rau, out container)) {
                 data.errorCode = WizardFrame.ErrorCode.CannotImportRau;
                 return false;
             }
