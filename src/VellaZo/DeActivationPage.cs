@@ -292,7 +292,7 @@ namespace VellaZo {
             string server = WizardFrame.currentServer?.ipAddress;
 
             string rac = null;
-            string firmCodeId = "";
+            string cmActId = "";
             uint firmCode = 0;
 
             data.state = 0;
@@ -303,7 +303,7 @@ namespace VellaZo {
             for (int i = 0; i < license.numOfcontainerTypes; i++) {
                 if (license.IsCmAct(i)) {
                     firmCode = license.GetFirmCode(i);
-                    firmCodeId = license.GetCmActId(i);
+                    cmActId = license.GetCmActId(i);
                     //Read and transfer RAC to the gateway server
                     rac = CodeMeterApi_AS.CodeMeterWrapper.GetRemoteContext(server,
                         container, firmCode);
@@ -334,7 +334,7 @@ namespace VellaZo {
             string rau;
 
             if (CodeMeterApi_AS.CodeMeterWrapper.DoDeactivation(WizardFrame.urlGatewayServer, WizardFrame.ticketInfo.ticket, firmCode, rac,
-                licenseIds, firmCodeId, container,
+                licenseIds, cmActId, container,
                     out rau) != CodeMeterApi_AS.CodeMeterWrapper.ReturnCode.Ok ||
                 rau == null)
             {
