@@ -149,7 +149,7 @@ namespace VellaZo {
             // States 0 to 3 drive the step labels in deActivationWorker_ProgressChanged: 0 marks
             // the read as running, 1 marks it done and starts the removal, 2 starts the receipt, 3
             // marks everything done.
-            data.state = 0;
+            data.state = WizardFrame.ActivationProgressData.STATE_RAC;
             worker.ReportProgress(0, data);
             rac = CodeMeterApi_AS.CodeMeterWrapper.GetRemoteContext(server, container, firmCode);
 
@@ -162,7 +162,7 @@ namespace VellaZo {
             }
 
             //Read and transfer RAC to the gateway server
-            data.state = 1;
+            data.state = WizardFrame.ActivationProgressData.STATE_RAU;
             worker.ReportProgress(0, data);
 
             //store license ids for deactivation
@@ -196,7 +196,7 @@ namespace VellaZo {
             }
 
             //Read answer RAC from server and transmit it to FluidDraw
-            data.state = 2;
+            data.state = WizardFrame.ActivationProgressData.STATE_UPLOAD;
             worker.ReportProgress(0, data);
             rac = CodeMeterApi_AS.CodeMeterWrapper.GetRemoteContext(server, container, firmCode);
 
@@ -214,7 +214,7 @@ namespace VellaZo {
             }
 
             data.errorCode = WizardFrame.ErrorCode.Ok;
-            data.state = 3;
+            data.state = WizardFrame.ActivationProgressData.STATE_RECEIPT;
             worker.ReportProgress(0, data);
 
             return 0;
@@ -295,7 +295,7 @@ namespace VellaZo {
             string cmActId = "";
             uint firmCode = 0;
 
-            data.state = 0;
+            data.state = WizardFrame.ActivationProgressData.STATE_RAC;
             worker.ReportProgress(0, data);
 
             // Uses the first CmAct container type whose remote context can be read. If none can be
@@ -319,7 +319,7 @@ namespace VellaZo {
             }
 
             //Read and transfer RAC to the gateway server
-            data.state = 1;
+            data.state = WizardFrame.ActivationProgressData.STATE_RAU;
             worker.ReportProgress(0, data);
 
             //store license ids for deactivation
@@ -348,7 +348,7 @@ namespace VellaZo {
             }
 
             //Read answer RAC from server and transmit it to FluidDraw
-            data.state = 2;
+            data.state = WizardFrame.ActivationProgressData.STATE_UPLOAD;
             worker.ReportProgress(0, data);
             rac = CodeMeterApi_AS.CodeMeterWrapper.GetRemoteContext(server, container, firmCode);
 
@@ -365,7 +365,7 @@ namespace VellaZo {
             }
 
             data.errorCode = WizardFrame.ErrorCode.Ok;
-            data.state = 3;
+            data.state = WizardFrame.ActivationProgressData.STATE_RECEIPT;
             worker.ReportProgress(0, data);
 
             return true;
@@ -427,18 +427,18 @@ namespace VellaZo {
             }
 
             try {
-                if (data.state == 0) {
+                if (data.state == WizardFrame.ActivationProgressData.STATE_RAC) {
                     this.readRacLabel.Enabled = true;
                     this.readRacLabel.BackColor = Color.Yellow;
-                } else if (data.state == 1) {
+                } else if (data.state == WizardFrame.ActivationProgressData.STATE_RAU) {
                     this.readRacLabel.BackColor = Color.LawnGreen;
                     this.importRauLabel.Enabled = true;
                     this.importRauLabel.BackColor = Color.Yellow;
-                } else if (data.state == 2) {
+                } else if (data.state == WizardFrame.ActivationProgressData.STATE_UPLOAD) {
                     this.importRauLabel.BackColor = Color.LawnGreen;
                     this.sendReceiptLabel.Enabled = true;
                     this.sendReceiptLabel.BackColor = Color.Yellow;
-                } else if (data.state == 3) {
+                } else if (data.state == WizardFrame.ActivationProgressData.STATE_RECEIPT) {
                     this.sendReceiptLabel.BackColor = Color.LawnGreen;
                 } else {
                     this.readRacLabel.Enabled = false;
