@@ -326,7 +326,7 @@ namespace VellaZo {
             WizardFrame.ActivationProgressData data = e.Result as WizardFrame.ActivationProgressData;
 
             // The error dialog appears only for a non-zero error code.
-            if (data != null && data.errorCode != 0) {
+            if (data != null && data.errorCode != WizardFrame.ErrorCode.Ok) {
                 WizardFrame.showErrorDialog(data.errorCode); 
             }
 
