@@ -131,7 +131,7 @@ namespace VellaZo {
                 data.errorCode = WizardFrame.ErrorCode.UnknownError;
                 return false;
             }
-            string localIpAddress = WizardFrame.currentServer?.ipAddress;
+            string serverIpAddress = WizardFrame.currentServer?.ipAddress;
 
 
             uint firmCode = 0;
@@ -142,7 +142,7 @@ namespace VellaZo {
             for (int i = 0; i < license.numOfcontainerTypes; ++i) {
                 firmCode = license.GetFirmCode(i);
                 string cmActId = license.GetCmActId(i);
-                int resultCode = CodeMeterWrapper.IsCmActContainer(localIpAddress, containerSerial, firmCode, out containerName);
+                int resultCode = CodeMeterWrapper.IsCmActContainer(serverIpAddress, containerSerial, firmCode, out containerName);
                 if (resultCode >= 0) {
                     break;
                 } else {
@@ -167,12 +167,12 @@ namespace VellaZo {
                 data.state = 0;
                 // The percentage is always 0. The UI reads only data.state and data.container.
                 worker.ReportProgress(0, data);
-                string remoteVersionUpdate;
-                var returnCode = CodeMeterWrapper.GetLicenseUpdateAgain(WizardFrame.urlGatewayServer, WizardFrame.ticketInfo.ticket, containerSerial, out remoteVersionUpdate);
+                string rau;
+                var returnCode = CodeMeterWrapper.GetLicenseUpdateAgain(WizardFrame.urlGatewayServer, WizardFrame.ticketInfo.ticket, containerSerial, out rau);
                 // A failed download means "no more updates" only once some receipt has been
                 // confirmed. The same failure on the first pass is an error. This flag is the only
                 // thing that tells the two apart.
-                if (returnCode != 0 || remoteVersionUpdate == null) {
+                if (returnCode != 0 || rau == null) {
                     if (confirmationWasSuccessful) {
                         // no more RAU's available -> done
                         data.state = 4;
@@ -189,7 +189,7 @@ namespace VellaZo {
                 worker.ReportProgress(0, data);
 
                 // import the RAU to the container
-                if (CodeMeterWrapper.SetRemoteUpdate(localIpAddress, remoteVersionUpdate, out containerSerial)) {
+                if (CodeMeterWrapper.SetRemoteUpdate(serverIpAddress, rau, out containerSerial)) {
                     originalContainerSerial = containerSerial;
                 } else {
                     containerSerial = originalContainerSerial; // restore the original value
@@ -200,7 +200,7 @@ namespace VellaZo {
                 worker.ReportProgress(0, data);
 
                 // transform the Receipt into a remote attribute container (RAC)
-                receipt = CodeMeterWrapper.GetRemoteContext(localIpAddress, containerSerial, firmCode);
+                receipt = CodeMeterWrapper.GetRemoteContext(serverIpAddress, containerSerial, firmCode);
                 // The receipt is read from the container after the import, so it reflects the
                 // update just written.
                 if (receipt == null) { 
