@@ -210,8 +210,8 @@ namespace VellaZo
 				if (!WizardFrame.isMinimumCodemeterRuntimeInstalled(null))
 				{
 					string errorMessage = WizardFrame.GetTranslation("~WrongCodemeterRuntimeVersion");
-					string message = WizardFrame.GetTranslation("~LicenseActivationWizard");
-					if (MessageBox.Show(errorMessage, message, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
+					string title = WizardFrame.GetTranslation("~LicenseActivationWizard");
+					if (MessageBox.Show(errorMessage, title, MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
 					{
 						if (!this.getAttributeValueFromServerWorker.IsBusy)
 						{
@@ -461,7 +461,7 @@ namespace VellaZo
 					return;
 				}
 
-				String message = WizardFrame.GetTranslation("~LicenseActivationWizard");
+				String title = WizardFrame.GetTranslation("~LicenseActivationWizard");
 				if (workerData.returnValue == CodeMeterWrapper.ReturnType.Ok)
 				{
 					// The ticket info is stored before the licenses page is shown, so that page
@@ -473,15 +473,15 @@ namespace VellaZo
 				}
 				else if (workerData.returnValue == CodeMeterWrapper.ReturnType.UnknownTicket)
 				{
-					MessageBox.Show(WizardFrame.GetTranslation("~MessageUnknownTicketNumberOnServer"), message, MessageBoxButtons.OK, MessageBoxIcon.Error);
+					MessageBox.Show(WizardFrame.GetTranslation("~MessageUnknownTicketNumberOnServer"), title, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 				else if (workerData.returnValue == CodeMeterWrapper.ReturnType.ServerError)
 				{
-					MessageBox.Show(WizardFrame.GetTranslation("~MessageCannotAccessLicenseServer"), message, MessageBoxButtons.OK, MessageBoxIcon.Error);
+					MessageBox.Show(WizardFrame.GetTranslation("~MessageCannotAccessLicenseServer"), title, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 				else
 				{
-					MessageBox.Show(WizardFrame.GetTranslation("~MessageAnUnknownErrorHasOccurred"), message, MessageBoxButtons.OK, MessageBoxIcon.Error);
+					MessageBox.Show(WizardFrame.GetTranslation("~MessageAnUnknownErrorHasOccurred"), title, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				}
 			}
 			catch
@@ -532,8 +532,8 @@ namespace VellaZo
 			if (String.IsNullOrWhiteSpace(WizardFrame.codemeterRuntimeUrl))
 			{
 				String errorMessage = WizardFrame.GetTranslation("~MessageCannotAccessLicenseServer");
-				String message = WizardFrame.GetTranslation("~LicenseActivationWizard");
-				MessageBox.Show(errorMessage, message, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				String title = WizardFrame.GetTranslation("~LicenseActivationWizard");
+				MessageBox.Show(errorMessage, title, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
 			try { Process.Start(WizardFrame.codemeterRuntimeUrl); } catch { } // Mono throws when no URL handler (xdg-open) is installed
