@@ -104,11 +104,11 @@ namespace VellaZo
                 return null;
 
             List<WizardFrame.CmContainer> list = new List<WizardFrame.CmContainer>();
-            string network = server != null ? server.ipAddress : null;
+            string host = server != null ? server.ipAddress : null;
             for (int i = 0; i < lic.numOfcontainerTypes; i++)
             {
                 if (!lic.IsCmDongle(i)) continue;
-                string[] serials = CodeMeterWrapper.GetCmContainerList(network, false, true, WizardFrame.currentLicense.GetFirmCode(i), lic.GetCmActId(i));
+                string[] serials = CodeMeterWrapper.GetCmContainerList(host, false, true, WizardFrame.currentLicense.GetFirmCode(i), lic.GetCmActId(i));
                 if (serials == null || serials.Length == 0) continue;
 
                 foreach (string serial in serials)
