@@ -31,10 +31,10 @@ namespace RLACommon
 					Help.ShowHelp(wnd, helpFilePath, HelpNavigator.Find, string.Empty);
 				else
 				{
-					string HelpFileName = "fs_" + id.ToString() + ".htm";
+					string topic = "fs_" + id.ToString() + ".htm";
 					if (!string.IsNullOrEmpty(anchor))
-						HelpFileName += "#" + anchor;
-					Help.ShowHelp(wnd, helpFilePath, HelpFileName);
+						topic += "#" + anchor;
+					Help.ShowHelp(wnd, helpFilePath, topic);
 				}
 			}
 			catch { }
