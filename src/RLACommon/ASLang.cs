@@ -260,16 +260,16 @@ namespace RLACommon
 				{
 					if (m_TildeTextDictionary.Count > 0)
 						return;
-					var buffer = new XmlDocument();
+					var xdoc = new XmlDocument();
 					using (var stream = GetEmbeddedFileStream(xmlFileName))
-						buffer.Load(stream);
+						xdoc.Load(stream);
 
-					var em = GetAttributeValue(buffer.SelectSingleNode("/evvivan/prog-strings"), m_LanguageStringsID);
-					var l_supportedLanguages = em.Split(',');
+					var languageIds = GetAttributeValue(xdoc.SelectSingleNode("/evvivan/prog-strings"), m_LanguageStringsID);
+					var l_supportedLanguages = languageIds.Split(',');
 					m_NumberOfLanguages = (byte)l_supportedLanguages.Length;
 					m_TildeTextDictionary.Add(m_LanguageStringsID, l_supportedLanguages);
 
-					var texts = buffer.SelectNodes("/evvivan/dki-lang-strings/*|/evvivan/prog-strings/*");
+					var texts = xdoc.SelectNodes("/evvivan/dki-lang-strings/*|/evvivan/prog-strings/*");
 					foreach (XmlNode n in texts)
 					{
 						string _ident = GetAttributeValue(n, "ident");
