@@ -114,7 +114,7 @@ namespace RLACommon
 				{
 					ToolStrip ts = (ToolStrip)control;
 					foreach (ToolStripItem o in ts.Items)
-						Translate(o as ToolStripItem);
+						Translate(o);
 				}
 				else if (control is MenuStrip)
 				{
@@ -193,7 +193,7 @@ namespace RLACommon
 					foreach (ToolStripItem o in tmi.DropDownItems)
 					{
 						if (o is ToolStripMenuItem)
-							Translate(o as ToolStripMenuItem);
+							Translate(o);
 					}
 				}
 			}
