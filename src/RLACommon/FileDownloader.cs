@@ -93,14 +93,14 @@ namespace RLACommon
 			if (string.IsNullOrEmpty(filePath))
 				return;
 
-			BackgroundWorker l_BW = new BackgroundWorker();
-			l_BW.DoWork += FileDownload_DoWork;
-			l_BW.RunWorkerCompleted += FileDownload_RunWorkerCompleted;
+			BackgroundWorker downloadWorker = new BackgroundWorker();
+			downloadWorker.DoWork += FileDownload_DoWork;
+			downloadWorker.RunWorkerCompleted += FileDownload_RunWorkerCompleted;
 
 			fWebCl.FileDownloadProgressChanged += FileDownloadProgressChanged;
 			fWebCl.FileDownloadCompleted += FileDownloadCompleted;
 
-			l_BW.RunWorkerAsync(new DownloadWorkerArg(jsonQuery, isChatQuery, filePath));
+			downloadWorker.RunWorkerAsync(new DownloadWorkerArg(jsonQuery, isChatQuery, filePath));
 		}
 
 		private void FileDownload_DoWork(object sender, DoWorkEventArgs e)
@@ -147,7 +147,7 @@ namespace RLACommon
 				return;
 			try
 			{
-				int v;
+				int progress;
 				DateTime now = DateTime.UtcNow;
 				var timeElapsed = now - fDownloadStartTime;
 				double speed = 0;
@@ -171,8 +171,8 @@ namespace RLACommon
 				if (e.TotalBytesToReceive > 0)
 				{
 					percentage = (((double)e.BytesReceived) / ((double)e.TotalBytesToReceive)) * 100;
-					v = (int)(percentage * 10);
-					fProgressDlg.ProgressValue = (v > 1000) ? 1000 : v;
+					progress = (int)(percentage * 10);
+					fProgressDlg.ProgressValue = (progress > 1000) ? 1000 : progress;
 
 					fProgressDlg.Invoke(
 						(MethodInvoker)(() =>
