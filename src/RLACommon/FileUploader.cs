@@ -74,9 +74,7 @@ namespace RLACommon
 
         public bool UploadFile(object jsonQuery, bool isChatQuery, string filePath)
         {
-            (string fileName, long fileSize) tmp = CheckFileAndGetFileInfo(filePath);
-            string fileName = tmp.fileName;
-            long fileSize = tmp.fileSize;
+            (string fileName, long fileSize) = CheckFileAndGetFileInfo(filePath);
             if (fileName == null)
                 return false;
 
@@ -240,7 +238,7 @@ namespace RLACommon
                 // The speed stays 0 during the first second, so the first message cannot come from
                 // a tiny time span.
                 if (timeInterval.TotalSeconds > 1.0)
-                    bytesPerSecond = (double)e.BytesSent / timeInterval.TotalSeconds;
+                    bytesPerSecond = e.BytesSent / timeInterval.TotalSeconds;
 
                 // The message is refreshed at most about once a second to keep the text from
                 // flickering.
