@@ -13,7 +13,7 @@ namespace RLACommon
     /// Runs on the worker thread and receives the dialog, so it can set the message, icon, cancel
     /// state and ServerResponse.
     /// </summary>
-    public delegate void BackgroundWork(ActivityIndicator obj);
+    public delegate void BackgroundWork(ActivityIndicator indicator);
 
     private BackgroundWork fWork;
     private System.ComponentModel.BackgroundWorker fBackgroundWorker;
