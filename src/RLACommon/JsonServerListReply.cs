@@ -18,8 +18,7 @@ namespace RLACommon
         public class TimerFields
         {
             /// <summary>
-            /// Timer values are in milliseconds, judging by the defaults, e.g. TimeOut 300000 is
-            /// five minutes.
+            /// Timer values are in milliseconds, e.g. TimeOut 300000 is five minutes.
             /// </summary>
             public int InactiveChat { get; set; }
             public int TimeOut { get; set; }
