@@ -18,13 +18,6 @@ namespace RLAChat {
 
         #region Fields
 
-        /// <summary>
-        /// Scroll message and its bottom code, sent after each append so the newest text stays in
-        /// view.
-        /// </summary>
-        private const int WM_VSCROLL = 0x115;
-        private const int SB_BOTTOM = 7;
-
         private RLAWebClient fWebCl;
         private ChatWindow fChatWindow;
         private bool fIsAdmin;
@@ -244,7 +237,7 @@ namespace RLAChat {
             chatOutput.SelectionColor = chatOutput.ForeColor;
 
             _ = NativeMethods.SendMessage(chatOutput.Handle,
-                WM_VSCROLL, (IntPtr)SB_BOTTOM, IntPtr.Zero);
+                Globals.WM_VSCROLL, (IntPtr)Globals.SB_BOTTOM, IntPtr.Zero);
         }
 
         #region SendMessage
